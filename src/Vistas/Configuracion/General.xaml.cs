@@ -1,0 +1,20 @@
+namespace EvmeTro.Vistas.Configuracion;
+
+public partial class General : ContentPage
+{
+	public General()
+	{
+		// Builds btnsoporte and btnconfiguraciones from the XAML and wires up their Clicked
+		// handlers.
+		InitializeComponent();
+	}
+
+    private void btnconfiguraciones_Clicked(object sender, EventArgs e)
+    {
+
+    }
+    private void btnsoporte_Clicked(object sender, EventArgs e)
+    {
+
+    }
+}
