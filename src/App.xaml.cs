@@ -13,7 +13,6 @@ using System.Text.Json;
 using System.Text;
 using Microsoft.Maui.Animations;
 using Microsoft.Maui.ApplicationModel;  // Para enum AppTheme
-using Plugin.LocalNotification;
 using System.Net.WebSockets;
 
 namespace EvmeTro

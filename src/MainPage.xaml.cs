@@ -2,11 +2,8 @@ using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using EvmeTro.Servicios;
 using EvmeTro.Vistas.Inicial;
-using static CommunityToolkit.Maui.Views.Popup;
 using System.Net.Mail;
 using Newtonsoft.Json.Linq;
-using Plugin.LocalNotification;
-using EvmeTro.Data;
 
 namespace EvmeTro
 {

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.ApplicationModel;
 using System.Net;
 using System.Net.Http.Json;
 using System.Runtime.CompilerServices;

@@ -1,8 +1,7 @@
-using CommunityToolkit.Maui.Storage;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using EvmeTro.Models;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using System.Net.Http.Headers;
 using System.Text;
 

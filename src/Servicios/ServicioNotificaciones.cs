@@ -1,13 +1,11 @@
 using EvmeTro.Models;
 using Newtonsoft.Json;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using EvmeTro.Vistas.Inicial;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Text;
-using CommunityToolkit.Maui.Extensions;
 using CommunityToolkit.Maui.Views;
-using Plugin.LocalNotification;
 using Plugin.Maui.Audio;
 using Plugin.Vibrate;
 namespace EvmeTro.Servicios

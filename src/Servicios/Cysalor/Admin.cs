@@ -6,8 +6,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
-using Android.Widget;
-using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.Graphics;
 using Newtonsoft.Json;
 using Plugin.Maui.Audio;

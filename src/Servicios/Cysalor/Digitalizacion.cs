@@ -12,10 +12,7 @@ using Microsoft.Maui.Graphics;
 
 using Plugin.Maui.Audio;
 
-using CommunityToolkit.Maui.Storage;
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.ApplicationModel;
-using CommunityToolkit.Maui.Core.Platform;
 using System.Net.Http.Json;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Media;

@@ -6,10 +6,8 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using Microsoft.Maui.Controls;
-using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.Graphics;
 using System.Net.Http.Headers;
-using Android.Widget;
 
 namespace EvmeTro.Servicios.Cysalor
 {

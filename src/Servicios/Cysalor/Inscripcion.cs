@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
-using EvmeTro.Helpers;
 using EvmeTro.Models;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using System.Net.Http.Headers;
 using static EvmeTro.Servicios.Cysalor.Inscripcion;
 

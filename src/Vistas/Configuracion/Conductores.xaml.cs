@@ -101,7 +101,7 @@ namespace EvmeTro.Vistas.Configuracion
             var cargar = await TransportePE.CargarVehiculo(Token, Placa, Documento);
             // A null result from CargarVehiculo keeps the user on this page with no message;
             // navigation happens only when vehicle data loads.
-            Vehiculos = (Servicios.TransportePublicoE.Vehiculos)cargar;
+            Vehiculos = cargar?.Vehiculos;
 
             if (Vehiculos != null)
             {

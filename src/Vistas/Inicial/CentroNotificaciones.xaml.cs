@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
-using Plugin.LocalNotification;
 using EvmeTro.Models;
 using EvmeTro.Servicios;
 

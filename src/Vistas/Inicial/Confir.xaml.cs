@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using EvmeTro.Servicios;
 
 namespace EvmeTro.Vistas.Inicial;

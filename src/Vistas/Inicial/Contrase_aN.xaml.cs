@@ -1,5 +1,5 @@
 using EvmeTro.Servicios;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 
 namespace EvmeTro.Vistas.Inicial;
 

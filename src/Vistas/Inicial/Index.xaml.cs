@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Behaviors;
 using EvmeTro.Servicios;
 using EvmeTro.Servicios.Cysalor;
 using EvmeTro.Vistas.Configuracion.Cysalor;

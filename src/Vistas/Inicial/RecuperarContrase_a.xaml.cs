@@ -1,12 +1,10 @@
-using EvmeTro.Convertidores.Parte_2;
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using EvmeTro.Servicios;
 using Newtonsoft.Json;
 using System.Net.Mail;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using System.Timers;
-using Plugin.LocalNotification;
 using Plugin.Maui.Audio;
 using Plugin.Vibrate;
 

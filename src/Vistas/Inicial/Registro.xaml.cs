@@ -1,4 +1,4 @@
-using EvmeTro.Models.Login;
+using static EvmeTro.Models.Login;
 using EvmeTro.Servicios;
 using System.Threading.Tasks;
 

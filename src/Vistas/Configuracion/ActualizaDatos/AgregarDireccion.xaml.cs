@@ -1,6 +1,6 @@
 namespace EvmeTro.Vistas.Configuracion.ActualizaDatos
 {
-    using EvmeTro.Models.Login;
+    using static EvmeTro.Models.Login;
     using EvmeTro.Servicios.Cysalor;
     using Microsoft.Maui.Graphics;
     using Microsoft.Maui.Storage;

@@ -5,11 +5,8 @@ using Microsoft.Maui.Storage;
 using Plugin.Maui.Audio;
 
 using static Microsoft.Maui.ApplicationModel.Permissions;
-using EvmeTro.modelo.Cysalor;
-using EvmeTro.Registro.Cysalor;
 using System.Net.Http;
 using EvmeTro.Servicios.Cysalor;
-using EvmeTro.Vistas.Iniciar_sesion;
 
 namespace EvmeTro.Vistas.Configuracion.ActualizaDatos;
 

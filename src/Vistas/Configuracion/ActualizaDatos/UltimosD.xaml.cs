@@ -157,6 +157,6 @@ public partial class UltimosD : ContentPage
     private void txtfechanacimiento_DateSelected(object sender, DateChangedEventArgs e)
     {
         // Stored as yyyy-MM-dd, the same text that is sent and later parsed on load.
-        fecha = e.NewDate.ToString("yyyy-MM-dd");
+        fecha = e.NewDate?.ToString("yyyy-MM-dd");
     }
 }

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Media;
 using EvmeTro.Servicios.Cysalor;
-using EvmeTro.Vistas.Principal.Cysalor;
 using System;
 using System.IO;
 using System.Net.Http;
@@ -359,7 +358,7 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                     } else { 
                         // A bicycle enrolment is submitted with a null plate because the plate
                         // entry is hidden for this mode.
-                        Dictionary<string, object>[] response = await Digi.InscripcionCompleta(token, null);
+                        bool response = await Digi.InscripcionCompleta(token, null);
                         await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                         // Replacing MainPage discards the navigation stack, so the applicant
                         // cannot return to this page after submitting.
@@ -405,7 +404,7 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 {
                     // The plate is sent only on the motorised path, and only after every document
                     // check above has passed.
-                    Dictionary<string, object>[] response = await Digi.InscripcionCompleta(token, txtplacadomi.Text);
+                    bool response = await Digi.InscripcionCompleta(token, txtplacadomi.Text);
                     await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                     Application.Current.MainPage = new AppShell();
                 }
@@ -413,7 +412,7 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             {
                 // This branch skips every document check except the video, so walking applicants
                 // and unknown modes submit as soon as a video is recorded.
-                Dictionary<string, object>[] response =  await Digi.InscripcionCompleta(token, null);
+                bool response =  await Digi.InscripcionCompleta(token, null);
                 await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                 Application.Current.MainPage = new AppShell();
             }

@@ -5,10 +5,8 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Controls;
 using static EvmeTro.Servicios.Cysalor.Inscripcion;
-using static EvmeTro.Servicios.Cysalor.Inscripcion.Universidades;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
-using static Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific.SoftInput;
 using Microsoft.Maui.Platform;
 using System.CodeDom.Compiler;
 

@@ -3,9 +3,6 @@ using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Storage;
 using EvmeTro.Servicios.Cysalor;
 using EvmeTro.Vistas.Configuracion.ActualizaDatos;
-using EvmeTro.Vistas.Configuracion.Cysalor.Link;
-using EvmeTro.Vistas.Configuracion.Cysalor.Transacciones;
-using EvmeTro.Vistas.Informes;
 using System.Linq;
 
 namespace EvmeTro.Vistas.Configuracion.Cysalor;

@@ -142,6 +142,6 @@ public partial class InfoDomiFinal : ContentPage
     private void txtfechanacimiento_DateSelected(object sender, DateChangedEventArgs e)
     {
         // The date is stored in an invariant, zero-padded form, for example 1990-03-07.
-        fecha = e.NewDate.ToString("yyyy-MM-dd");
+        fecha = e.NewDate?.ToString("yyyy-MM-dd");
     }
 }

@@ -1,4 +1,3 @@
-using EvmeTro.Vistas.Configuracion.DocumentoMdl;
 
 namespace EvmeTro.Vistas.Configuracion.Cysalor;
 

@@ -1,5 +1,4 @@
-using EvmeTro.Vistas.Retiros;
-using EvmeTro.Servicios.Cysalor.Admin;
+using static EvmeTro.Servicios.Cysalor.Admin;
 
 namespace EvmeTro.Vistas.Gestiones.Administracion;
 

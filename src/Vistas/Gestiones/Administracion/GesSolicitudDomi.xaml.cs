@@ -1,7 +1,6 @@
 using EvmeTro.Servicios.Cysalor;
-using EvmeTro.Servicios.Cysalor.Admin;
+using static EvmeTro.Servicios.Cysalor.Admin;
 using Plugin.Maui.Audio;
-using EvmeTro.Procesos.Personas;
 
 namespace EvmeTro.Vistas.Gestiones.Administracion;
 

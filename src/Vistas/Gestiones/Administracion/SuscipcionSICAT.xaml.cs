@@ -46,7 +46,7 @@ public partial class SuscipcionSICAT : ContentPage
         await btnactualizarsus.RotateYTo(0, 1000);
         // The date is formatted and parsed back with the same invariant pattern, so fecha equals
         // txtfechacorte.Date at midnight.
-        string fc = txtfechacorte.Date.ToString("d/MM/yyyy", CultureInfo.InvariantCulture);
+        string fc = txtfechacorte.Date?.ToString("d/MM/yyyy", CultureInfo.InvariantCulture);
         string precio = txtprecio.Text;
         DateTime fecha = DateTime.ParseExact(fc, "d/MM/yyyy", CultureInfo.InvariantCulture);
 

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Maui.Controls;
-using Plugin.LocalNotification;
 
 namespace EvmeTro.Vistas.Gestiones.Administracion
 {

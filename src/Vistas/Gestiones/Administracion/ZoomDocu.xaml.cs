@@ -1,4 +1,4 @@
-using EvmeTro.Servicios.Cysalor.Admin;
+using static EvmeTro.Servicios.Cysalor.Admin;
 
 namespace EvmeTro.Vistas.Gestiones.Administracion;
 
