@@ -38,7 +38,7 @@ builder.Services.Configure<FormOptions>(o => o.MultipartBodyLengthLimit = long.M
 builder.WebHost.ConfigureKestrel(k =>
 {
     k.Limits.MaxRequestBodySize = null;
-    k.Listen(IPAddress.Loopback, puerto, o => o.UseHttps(X509Certificate2.CreateFromPemFile(certificado, claveCertificado)));
+    k.Listen(IPAddress.Parse(config["Direccion"] ?? "127.0.0.1"), puerto, o => o.UseHttps(X509Certificate2.CreateFromPemFile(certificado, claveCertificado)));
 });
 
 var app = builder.Build();
