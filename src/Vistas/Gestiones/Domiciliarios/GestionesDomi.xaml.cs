@@ -35,7 +35,7 @@ public partial class GestionesDomi : TabbedPage
     private async void CargarSolicitudesSolbeMex()
     {
 
-        Lhistorial.ItemsSource =await ges.CargarHSolicitudesDomi(await SecureStorage.GetAsync("NombreUser"));
+        Lhistorial.ItemsSource =await ges.CargarHSolicitudesDomi(await SecureStorage.GetAsync("TokenUser"));
 
     }
 
