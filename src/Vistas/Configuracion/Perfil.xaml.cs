@@ -86,4 +86,11 @@ public partial class Perfil : ContentPage
         await Navigation.PushAsync(new Administrar());
     }
 
+    private async void btnverificador_Clicked(object sender, EventArgs e)
+    {
+        await btnverificador.RotateYTo(180, 1000); // girar horizontalmente
+        await btnverificador.RotateYTo(0, 1000);
+        await Navigation.PushAsync(new Verificar());
+    }
+
 }

@@ -13,6 +13,7 @@ public partial class EmpresasAliadas : ContentPage
     public EmpresasAliadas()
 	{
 		InitializeComponent();
+		CargaEmpresas();
 	}
 
     public async void CargaEmpresas()
