@@ -98,7 +98,7 @@ namespace EvmeTro.Servicios
                         await SecureStorage.SetAsync("Correo", perfil.Correo ?? "");
                         await SecureStorage.SetAsync("Estado_Disponibilidad", perfil.Estado_Disponibilidad ?? "");
                         await SecureStorage.SetAsync("Aliado", perfil.Aliado.ToString());
-                        await SecureStorage.SetAsync("Fecha_Nacimiento", perfil.Fecha_Nacimiento.ToString());
+                        await SecureStorage.SetAsync("Fecha_Nacimiento", perfil.Fecha_Nacimiento ?? "");
                         await SecureStorage.SetAsync("Medio_transporte", perfil.Medio_transporte ?? "");
                         await SecureStorage.SetAsync("NumeroP", perfil.NumeroP ?? "");
                         await SecureStorage.SetAsync("Celular", perfil.Celular ?? "");
