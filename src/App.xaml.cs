@@ -47,6 +47,10 @@ namespace EvmeTro
             // Register the route to the new page
             Routing.RegisterRoute("CentroNotificaciones", typeof(NotificacionesPage));
 
+            Routing.RegisterRoute("CentroNotificacionesAdmin", typeof(CentroNotificacionesAdmin));
+
+            Routing.RegisterRoute("Promociones", typeof(Promociones));
+
             Routing.RegisterRoute("ConfiguracionPage", typeof(EvmeTro.Vistas.Configuracion.Configurar));
 
             Routing.RegisterRoute("CentroAyuda", typeof(CentroAyuda));
@@ -92,6 +96,7 @@ namespace EvmeTro
                 if (!string.IsNullOrEmpty(token) && !TokenExpirado(token))
                 {
                     MainPage = new AppShell();
+                    Notificaciones.NotificacionesIniciales();
                     return;
                 }
 
@@ -106,6 +111,15 @@ namespace EvmeTro
             }
         }
 
+
+        /// <summary>
+        /// Posts the local alerts that fell due while the app was in the background.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            AlertScheduler.Iniciar();
+        }
 
         /// <summary>
         /// Returns true for anything unreadable: not three dot-separated parts, bad base64, bad

@@ -337,20 +337,24 @@ namespace Android.Simulado
             }
         });
 
-        /// <summary>Taps what shows that text (or has that name): a button, a cell, a list item, a menu or tab, a swipe action.</summary>
+        /// <summary>Taps what shows that text (or has that name): a button, a cell, a list item, a menu or tab, a swipe action, a picture by its file name.</summary>
         public static void Tocar(string texto) => HiloUi.Ejecutar(() =>
         {
             if (Plataforma.Ventana?.Page is Shell shell && TocarShell(shell, texto))
             {
                 return;
             }
-            var elemento = Buscar(texto, (e, t) => Igual(t, texto) && Tocable(e));
+            var elemento = Buscar(texto, (e, t) => Igual(t, texto) && Tocable(e)) ?? Imagen(texto);
             if (elemento == null)
             {
                 throw new InvalidOperationException($"No hay «{texto}» que tocar en la pantalla:\n{Texto()}");
             }
             TocarElemento(elemento);
         });
+
+        /// <summary>A tappable picture, known by its file name (the end of its source).</summary>
+        static Element Imagen(string archivo) => Raices().SelectMany(Descendientes).OfType<Image>().FirstOrDefault(i => Visible(i) && Gestos(i).Any()
+            && (i.Source switch { UriImageSource u => u.Uri.ToString(), FileImageSource f => f.File, _ => null })?.EndsWith(archivo, StringComparison.OrdinalIgnoreCase) == true);
 
         static bool Tocable(Element e) => e is Button || e is ImageButton || e is MenuItem || e is Cell || e is RadioButton || e is CheckBox
             || Gestos(e).Any() || EnLista(e);
@@ -364,7 +368,13 @@ namespace Android.Simulado
                     return true;
                 }
             }
-            return e.Parent == null && e.BindingContext != null;
+            // A collection's item drawn from its template: the root of the item has no parent.
+            var raiz = e;
+            while (raiz.Parent != null)
+            {
+                raiz = raiz.Parent;
+            }
+            return raiz.BindingContext != null;
         }
 
         static IEnumerable<TapGestureRecognizer> Gestos(Element e)

@@ -303,11 +303,23 @@ namespace Android.Simulado
             {
                 shell.Navigated -= AlNavegar;
                 shell.Navigated += AlNavegar;
+                shell.PropertyChanged -= AlCambiarEstado;
+                shell.PropertyChanged += AlCambiarEstado;
                 RealizarContenido(shell);
             }
         }
 
         static void AlNavegar(object sender, ShellNavigatedEventArgs e) => RealizarContenido((Shell)sender);
+
+        // A switch to content not yet created (a tab, or GoToAsync to "//section/content") raises
+        // no Navigated until its page exists: realize it when the shell's state changes.
+        static void AlCambiarEstado(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Shell.CurrentState))
+            {
+                RealizarContenido((Shell)sender);
+            }
+        }
 
         static void RealizarContenido(Shell shell)
         {

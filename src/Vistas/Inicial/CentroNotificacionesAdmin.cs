@@ -19,6 +19,7 @@ public partial class CentroNotificacionesAdmin : ContentPage
 
     private async void LnotificacionesAdmin_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-		await DisplayAlert("Aca", "Mensaje", "ok");
+		var notificacion = e.CurrentSelection.FirstOrDefault() as Models.Notificaciones;
+		await DisplayAlert(notificacion.Titulo, notificacion.Mensaje, "ok");
 	}
 }

@@ -1,0 +1,9 @@
+namespace EvmeTro.Vistas.Inicial;
+
+public partial class Promociones : ContentPage
+{
+    public Promociones()
+    {
+        InitializeComponent();
+    }
+}
