@@ -209,7 +209,7 @@ namespace Android.Simulado
                     yield return (boton, boton.Text);
                     yield break;
                 case Entry entrada:
-                    yield return (entrada, string.IsNullOrEmpty(entrada.Text) ? entrada.Placeholder : entrada.Text);
+                    yield return (entrada, string.IsNullOrEmpty(entrada.Text) ? entrada.Placeholder : entrada.IsPassword ? new string('•', entrada.Text.Length) : entrada.Text);
                     yield break;
                 case Editor editor:
                     yield return (editor, string.IsNullOrEmpty(editor.Text) ? editor.Placeholder : editor.Text);
