@@ -96,14 +96,11 @@ namespace EvmeTro
                 }
                 else
                 {
-                    // The fade below runs only after Logeo returns, and only while this page is
-                    // still shown: on success it has been replaced and can no longer animate.
+                    // The fade below runs only after Logeo returns. On success the main page has
+                    // already been replaced by then.
                     await Logeo();
-                    if (Window != null)
-                    {
-                        await btniniciar.FadeTo(0, 1000);
-                        await btniniciar.FadeTo(1, 1000);
-                    }
+                    await btniniciar.FadeTo(0, 1000);
+                    await btniniciar.FadeTo(1, 1000);
                 }
             }          
         }

@@ -289,6 +289,9 @@ namespace Android.Simulado
                     Mostrar(ventana.Page);
                 }
             };
+            // As on a phone, the application has a handler too: an element that has left the window
+            // (a replaced page) still finds the animation manager through it.
+            DarManejador((Element)MauiApplication.Current.Application);
             DarManejador(ventana);
             DarManejadores(ventana.Page);
             ((IWindow)ventana).Created();
