@@ -303,11 +303,22 @@ namespace Android.Simulado
             {
                 shell.Navigated -= AlNavegar;
                 shell.Navigated += AlNavegar;
+                // A tab or top tab chosen: Shell waits for its page to appear before Navigated.
+                shell.PropertyChanged -= AlCambiarEstado;
+                shell.PropertyChanged += AlCambiarEstado;
                 RealizarContenido(shell);
             }
         }
 
         static void AlNavegar(object sender, ShellNavigatedEventArgs e) => RealizarContenido((Shell)sender);
+
+        static void AlCambiarEstado(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Shell.CurrentState))
+            {
+                RealizarContenido((Shell)sender);
+            }
+        }
 
         static void RealizarContenido(Shell shell)
         {
