@@ -303,11 +303,23 @@ namespace Android.Simulado
             {
                 shell.Navigated -= AlNavegar;
                 shell.Navigated += AlNavegar;
+                shell.PropertyChanged -= AlCambiarEstado;
+                shell.PropertyChanged += AlCambiarEstado;
                 RealizarContenido(shell);
             }
         }
 
         static void AlNavegar(object sender, ShellNavigatedEventArgs e) => RealizarContenido((Shell)sender);
+
+        // A tab or section change sets the shell's state, but Shell raises Navigated only once the
+        // new content appears: realize it on the state change.
+        static void AlCambiarEstado(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Shell.CurrentState))
+            {
+                RealizarContenido((Shell)sender);
+            }
+        }
 
         static void RealizarContenido(Shell shell)
         {

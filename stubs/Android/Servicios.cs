@@ -34,6 +34,8 @@ namespace Android.Simulado
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(EsHiloPrincipal), BindingFlags.NonPublic | BindingFlags.Static)));
             harmony.Patch(typeof(MainThread).GetMethod("PlatformBeginInvokeOnMainThread", BindingFlags.NonPublic | BindingFlags.Static),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(InvocarEnHiloPrincipal), BindingFlags.NonPublic | BindingFlags.Static)));
+            harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.NonPublic | BindingFlags.Instance),
+                prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AbrirArchivo), BindingFlags.NonPublic | BindingFlags.Static)));
             harmony.Patch(typeof(MauiAppBuilder).GetMethod(nameof(MauiAppBuilder.Build)),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AntesDeConstruir), BindingFlags.NonPublic | BindingFlags.Static)));
         }
@@ -59,12 +61,20 @@ namespace Android.Simulado
             return false;
         }
 
+        /// <summary>A picked or captured file is read from its path on the phone.</summary>
+        static bool AbrirArchivo(FileBase __instance, ref Task<Stream> __result)
+        {
+            __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+            return false;
+        }
+
         static void AntesDeConstruir(MauiAppBuilder __instance) => Plataforma.RegistrarServicios(__instance.Services);
     }
 
     class Almacen : ISecureStorage
     {
-        public Task<string> GetAsync(string key) => Task.FromResult(Dispositivo.Almacen.TryGetValue(key, out var valor) ? valor : null);
+        // Android reads its encrypted preferences off the UI thread: the caller resumes later.
+        public Task<string> GetAsync(string key) => Task.Run(() => Dispositivo.Almacen.TryGetValue(key, out var valor) ? valor : null);
 
         public Task SetAsync(string key, string value)
         {
