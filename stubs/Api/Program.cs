@@ -823,6 +823,11 @@ app.MapPost("/_pruebas/reiniciar", () =>
 app.MapPost("/_pruebas/usuario", async (HttpRequest r) =>
 {
     var c = await Cuerpo(r);
+    if (c.ValueKind == JsonValueKind.String)
+    {
+        // The tests' helper sends the object as a JSON string.
+        c = JsonDocument.Parse(c.GetString()!).RootElement.Clone();
+    }
     int i = E.Usuarios.FindIndex(u => u == E.PorCorreo(Texto(c, "Correo")));
     if (i < 0)
     {
