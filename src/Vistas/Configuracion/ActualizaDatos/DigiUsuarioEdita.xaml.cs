@@ -190,9 +190,9 @@ public partial class DigiUsuarioEdita : ContentPage
             // after the tap.
             await inscripcion.ActualizaDocumento(Token);
            
-            // bool.Parse throws if "InscripcionDomi" is absent or not "true"/"false";
-            // SecureStorage returns null for a missing key.
-            if (bool.Parse(await SecureStorage.GetAsync("InscripcionDomi")) == true)
+            // A missing "InscripcionDomi" (SecureStorage returns null) reads as false, so the
+            // shell opens; bool.Parse still throws on a stored value other than "true"/"false".
+            if (bool.Parse(await SecureStorage.GetAsync("InscripcionDomi") ?? "false") == true)
             {
                 await Navigation.PushAsync(new Foto_perfil());
             }
