@@ -73,7 +73,8 @@ namespace Android.Simulado
 
     class Almacen : ISecureStorage
     {
-        public Task<string> GetAsync(string key) => Task.FromResult(Dispositivo.Almacen.TryGetValue(key, out var valor) ? valor : null);
+        // Android reads its encrypted preferences off the UI thread: the caller resumes later.
+        public Task<string> GetAsync(string key) => Task.Run(() => Dispositivo.Almacen.TryGetValue(key, out var valor) ? valor : null);
 
         public Task SetAsync(string key, string value)
         {

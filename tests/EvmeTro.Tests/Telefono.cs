@@ -74,7 +74,7 @@ public static class Servidor
     {
         var datos = JObject.FromObject(cambios);
         datos["Correo"] = correo;
-        cliente.PostAsync("/_pruebas/usuario", JsonContent.Create(datos.ToString(), options: null)).Result.EnsureSuccessStatusCode();
+        cliente.PostAsync("/_pruebas/usuario", new StringContent(datos.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
     }
 
     /// <summary>Signs in as the app does and returns the token.</summary>
