@@ -54,6 +54,7 @@ namespace Android.Simulado
         /// <summary>A new phone: every stored value, queue and record emptied.</summary>
         public static void Reiniciar()
         {
+            HiloUi.NuevoProceso();
             Almacen.Clear();
             Camara.Clear();
             Archivos.Clear();

@@ -36,6 +36,7 @@ namespace Microsoft.Maui
         public override void OnCreate()
         {
             Plataforma.Preparar();
+            HiloUi.NuevoProceso();
             HiloUi.Ejecutar(() =>
             {
                 var mauiApp = CreateMauiApp();
@@ -83,7 +84,7 @@ namespace Android.Simulado
     public sealed class HiloUi : SynchronizationContext
     {
         static readonly BlockingCollection<Action> cola = new BlockingCollection<Action>();
-        static readonly HiloUi contexto = new HiloUi();
+        static HiloUi contexto = new HiloUi();
         static Thread hilo;
 
         public static bool EnHilo => Thread.CurrentThread == hilo;
@@ -96,9 +97,9 @@ namespace Android.Simulado
             }
             hilo = new Thread(() =>
             {
-                SetSynchronizationContext(contexto);
                 foreach (var accion in cola.GetConsumingEnumerable())
                 {
+                    SetSynchronizationContext(contexto);
                     try
                     {
                         accion();
@@ -114,6 +115,12 @@ namespace Android.Simulado
         }
 
         public static void Poner(Action accion) => cola.Add(accion);
+
+        /// <summary>
+        /// A new start of the app is a new process: what the previous one still awaited never
+        /// resumes, as when Android kills a process.
+        /// </summary>
+        internal static void NuevoProceso() => contexto = new HiloUi();
 
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
         public static T Ejecutar<T>(Func<T> funcion)
@@ -143,7 +150,13 @@ namespace Android.Simulado
             return null;
         });
 
-        public override void Post(SendOrPostCallback d, object state) => cola.Add(() => d(state));
+        public override void Post(SendOrPostCallback d, object state) => cola.Add(() =>
+        {
+            if (this == contexto)
+            {
+                d(state);
+            }
+        });
 
         public override void Send(SendOrPostCallback d, object state) => Ejecutar(() => d(state));
 
