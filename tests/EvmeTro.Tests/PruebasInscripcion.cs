@@ -106,7 +106,7 @@ public class PruebasInscripcion : PruebaTelefono
         Dispositivo.Tocar("Continuar");
         Dispositivo.EsperarPagina<DigitalizacionDomiConductor>();
 
-        Assert.DoesNotContain("SOAT", Dispositivo.Texto());
+        Dispositivo.Esperar(() => !Dispositivo.Texto().Contains("SOAT"), "solo el video para quien va a pie");
         Dispositivo.Tocar("✅ Continuar");
         Dispositivo.EsperarTexto("Falta video corto");
         Capturar("🎥 Video (Valida tu identidad)", "video.mp4", "Modificar Video");
