@@ -116,7 +116,7 @@ public abstract class PruebaTelefono : IDisposable
     {
         Dispositivo.Almacen["TokenUser"] = Servidor.Token(correo, password);
         Encender();
-        Dispositivo.EsperarPagina<Microsoft.Maui.Controls.ContentPage>();
+        Dispositivo.Esperar(() => Plataforma.Ventana?.Page is AppShell shell && shell.CurrentPage != null, "el shell");
     }
 
     public void Dispose()
