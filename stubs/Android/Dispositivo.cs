@@ -49,7 +49,7 @@ namespace Android.Simulado
         public static Lugar Posicion { get; set; }
         public static PermissionStatus Permisos { get; set; } = PermissionStatus.Granted;
         public static List<string> Toasts => Toast.Mostrados;
-        public static Activity Actividad { get; private set; }
+        public static Activity Actividad { get; internal set; }
 
         /// <summary>A new phone: every stored value, queue and record emptied.</summary>
         public static void Reiniciar()

@@ -37,6 +37,7 @@ namespace Microsoft.Maui
         {
             Plataforma.Preparar();
             HiloUi.NuevoProceso();
+            Dispositivo.Actividad = null;
             HiloUi.Ejecutar(() =>
             {
                 var mauiApp = CreateMauiApp();

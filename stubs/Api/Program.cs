@@ -699,7 +699,8 @@ Post("/api/Admin/CargarSolicitudDomi", (u, c) =>
         return Prohibido();
     }
     var x = E.PorId(Texto(c, "Id"));
-    return x == null ? Results.NotFound() : Json(new { Dperfil = (Perfil)x, DocumentosDs = E.Documentos.Where(d => d.Iduser == x.Id).ToList() });
+    return x == null ? Results.NotFound() : Json(new { Dperfil = (Perfil)x, DocumentosDs = E.Documentos.Where(d => d.Iduser == x.Id)
+        .Select(d => new { d.Id, d.Nombre, Filename = "https://api.example/Uploads/" + d.Filename, d.Iduser, d.Modificaciones }).ToList() });
 });
 
 Post("/api/Admin/ActivarDomi", (u, c) =>

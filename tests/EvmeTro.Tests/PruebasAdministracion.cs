@@ -91,6 +91,12 @@ public class PruebasAdministracion : PruebaTelefono
         Assert.Contains("SOAT", Dispositivo.Texto());
         Assert.True(Visible("DocuZoom"));
         Assert.False(Visible("VideoPlayer"));
+        // The picture is the address where the server serves the uploaded file.
+        var imagen = HiloUi.Ejecutar(() => (UriImageSource)Dispositivo.Pagina.FindByName<Image>("DocuZoom").Source);
+        using (var cliente = new HttpClient())
+        {
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, cliente.GetByteArrayAsync(imagen.Uri).Result.Take(4));
+        }
         Dispositivo.Atras();
         Dispositivo.EsperarPagina<DocumentosDomi>();
         Dispositivo.Tocar("Video validación inicial");

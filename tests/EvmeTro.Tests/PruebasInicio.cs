@@ -28,6 +28,23 @@ public class PruebasInicio : PruebaTelefono
         Assert.IsType<AppShell>(Plataforma.Ventana.Page);
     }
 
+    [Fact]
+    public void Un_nuevo_arranque_tras_iniciar_sesion_abre_el_shell_del_nuevo_proceso()
+    {
+        Encender();
+        Dispositivo.EsperarPagina<MainPage>();
+        Dispositivo.Escribir("Correo electrónico", Usuario);
+        Dispositivo.Escribir("Contraseña", "Usuario2024");
+        Dispositivo.Tocar("Iniciar sesion");
+        Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
+        var anterior = Plataforma.Ventana;
+
+        Encender();
+
+        Dispositivo.Esperar(() => Plataforma.Ventana != anterior && Dispositivo.Pagina is Vistas.Inicial.Index, "el shell del nuevo arranque");
+        Dispositivo.EsperarTexto("Hola: Laura Martínez Usuaria");
+    }
+
     [Theory]
     [InlineData("vencido")]
     [InlineData("malformado")]

@@ -203,6 +203,10 @@ public class PruebasInscripcion : PruebaTelefono
         Dispositivo.EsperarTexto("Nequi");
         Dispositivo.Tocar("Nequi");
         Dispositivo.EsperarTexto("¿Número de cuenta?");
+        // Continuar with the account never typed: the server refuses it and nothing is stored.
+        Dispositivo.Tocar("Continuar");
+        Dispositivo.EsperarAlerta("Al actualizar # de cuenta");
+        Assert.Null((string)Servidor.Usuario(Usuario)["CuentaBancaria"]);
         Dispositivo.Escribir("¿Número de cuenta?", "3001234567");
         Dispositivo.Tocar("Continuar");
         Dispositivo.EsperarPagina<CertificadoCuenta>();

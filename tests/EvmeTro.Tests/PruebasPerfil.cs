@@ -453,13 +453,18 @@ public class PruebasPerfil : PruebaTelefono
     }
 
     [Fact]
-    public void Configurar_abre_General()
+    public void Configurar_abre_General_y_sus_botones_la_ayuda_y_las_configuraciones()
     {
         AbrirConfigurar(Usuario, "Usuario2024");
 
         Dispositivo.Tocar("General");
         Dispositivo.EsperarPagina<General>();
-        Assert.Contains("Soporte (ayuda)", Dispositivo.Texto());
+        Dispositivo.Tocar("Soporte (ayuda)");
+        Dispositivo.EsperarPagina<Vistas.Inicial.CentroAyuda>();
+        Dispositivo.Atras();
+        Dispositivo.EsperarPagina<General>();
+        Dispositivo.Tocar("Configuraciones");
+        Dispositivo.EsperarPagina<Configurar>();
     }
 
     /// <summary>Configurar → Seguridad → Privacidad.</summary>

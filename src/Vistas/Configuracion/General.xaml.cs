@@ -9,12 +9,12 @@ public partial class General : ContentPage
 		InitializeComponent();
 	}
 
-    private void btnconfiguraciones_Clicked(object sender, EventArgs e)
+    private async void btnconfiguraciones_Clicked(object sender, EventArgs e)
     {
-
+        await Shell.Current.GoToAsync("ConfiguracionPage");
     }
-    private void btnsoporte_Clicked(object sender, EventArgs e)
+    private async void btnsoporte_Clicked(object sender, EventArgs e)
     {
-
+        await Shell.Current.GoToAsync("CentroAyuda");
     }
 }

@@ -67,9 +67,9 @@ public partial class InfoBanca : ContentPage
         if (!string.IsNullOrEmpty(TokenUsuario))
         {
             // Guardamos la informacion 
-            await SecureStorage.SetAsync("CuentaBancaria", txtcuenta.Text);
+            await SecureStorage.SetAsync("CuentaBancaria", txtcuenta.Text ?? "");
 
-            bool vr_retornamov = await Inscripcion.ActualizaCuenta(TokenUsuario, txtcuenta.Text);
+            bool vr_retornamov = await Inscripcion.ActualizaCuenta(TokenUsuario, txtcuenta.Text ?? "");
             if (vr_retornamov)
             {
                  await Navigation.PushAsync(new Vistas.Configuracion.Cysalor.CertificadoCuenta());
