@@ -40,13 +40,13 @@ namespace EvmeTro.Models
             return result;
         }
         /// <summary>
-        /// Returns false on any non-200 reply. NumeroP goes into the query unescaped, so '&amp;' or
-        /// '+' would change the request.
+        /// Returns false on any non-200 reply. NumeroP is escaped, so a leading '+' reaches the
+        /// server.
         /// </summary>
         public async Task<bool> ActualizaNumeroP(string Token, string NumeroP)
         {
             bool result = false;
-            string url = "https://api.entregas.example/api/ProcesosIni/ActualizarNumeroP?Token=" + Token + "&NumeroP="+NumeroP;
+            string url = "https://api.entregas.example/api/ProcesosIni/ActualizarNumeroP?Token=" + Token + "&NumeroP="+Uri.EscapeDataString(NumeroP);
 
             HttpRequestMessage request = new HttpRequestMessage();
             request.Method = HttpMethod.Get;

@@ -33,8 +33,8 @@ namespace EvmeTro.Servicios
                 {
                     NotificationService.ShowNotification(alerta.Titulo, alerta.Mensaje, EvmeTro.Models.NivelAlerta.Critico, alerta.RutaInterna);
                     // Removing from alertas is allowed here because the loop walks the pendientes
-                    // copy.
-                    alertas.Remove(alerta);
+                    // copy; every copy goes, as Distinct showed it once.
+                    alertas.RemoveAll(a => a.Equals(alerta));
                 }
         }
     }

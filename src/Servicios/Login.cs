@@ -50,17 +50,18 @@ namespace EvmeTro.Servicios
             }
         }
         /// <summary>
-        /// Sends e-mail and password as escaped query parameters; a null argument is sent as an
+        /// Posts e-mail and password as a JSON body, never in the URL; a null argument is sent as an
         /// empty value.
         /// </summary>
         public async Task<Models.Login.LogeoRegistro> CorreoRegistro(string Correo, string Contrase)
         {
             Models.Login.LogeoRegistro resultado = new Models.Login.LogeoRegistro();
-            string? ruta = "https://api.evmetro.example/api/ProcesosIni/CorreoRegistro?Correo=" + Uri.EscapeDataString(Correo ?? "") + "&Contrase=" + Uri.EscapeDataString(Contrase ?? "");
+            string? ruta = "https://api.evmetro.example/api/ProcesosIni/CorreoRegistro";
             HttpRequestMessage peticion = new HttpRequestMessage
             {
-                Method = HttpMethod.Get,
-                RequestUri = new Uri(ruta)
+                Method = HttpMethod.Post,
+                RequestUri = new Uri(ruta),
+                Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(new { Correo = Correo ?? "", Contrase = Contrase ?? "" }), Encoding.UTF8, "application/json")
             };
             peticion.Headers.Add("Accept", "application/json");
 

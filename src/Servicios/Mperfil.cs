@@ -86,8 +86,7 @@ namespace EvmeTro.Servicios
                         await SecureStorage.SetAsync("Pais", perfil.Pais ?? "");
                         await SecureStorage.SetAsync("Ciudad", perfil.Ciudad ?? "");
                         await SecureStorage.SetAsync("NombreUser", perfil.NombreCompleto ?? "");
-                        // Rol is the only string field without the empty-text fallback.
-                        await SecureStorage.SetAsync("Rol", perfil.Rol); 
+                        await SecureStorage.SetAsync("Rol", perfil.Rol ?? ""); 
                         // Non-string fields are stored with ToString, so readers must parse them
                         // back, and dates take the device culture format.
                         await SecureStorage.SetAsync("Bloqueado", perfil.Bloqueado.ToString());

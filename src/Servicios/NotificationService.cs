@@ -16,7 +16,8 @@ namespace EvmeTro.Servicios
         public static void ShowNotification(string title, string message, NivelAlerta nivel = NivelAlerta.Info, string rutaInterna = "//Home")
         {
             Context context = global::Android.App.Application.Context;
-            string channelId = "default_channel";
+            // One channel per level: Android keeps a channel's importance once it is created.
+            string channelId = "default_channel_" + nivel;
 
             NotificationManagerCompat notificationManager = NotificationManagerCompat.From(context);
 
@@ -39,9 +40,11 @@ namespace EvmeTro.Servicios
             // NewTask is needed when starting an activity from the application context; ClearTop
             // reuses the existing activity stack.
             intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTop);
+            // Its own request code, so that each notification keeps its route.
+            int id = new Random().Next();
             var pendingIntent = PendingIntent.GetActivity(
                 context,
-                0,
+                id,
                 intent,
                 PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
             
@@ -63,7 +66,7 @@ namespace EvmeTro.Servicios
 
             // A random id keeps notifications from replacing one another, though two can collide
             // and overwrite.
-            notificationManager.Notify(new Random().Next(), builder.Build());
+            notificationManager.Notify(id, builder.Build());
         }
     }
 }

@@ -159,7 +159,7 @@ namespace EvmeTro.Servicios
                     var popup = new InAppBannerPopup("Falta digitalizar información complementaria", "Esta información es esencial para la seguridad de todos.", "icono3.png", "Completar digitalización", async () => await Shell.Current.GoToAsync("//Perfil/DigiUsuarioEdita"), "alerta.wav", Colors.White);
                     await Application.Current.MainPage.ShowPopupAsync(popup);
                     // This title must stay equal to the one compared above.
-                    await AgregarNotificacion(Token, "Información complementaria digitalización", "⚠️ Información urgente requerida. Faltan datos complementarios esenciales. Por tu seguridad y la de todos, completa esta información inmediatamente.", "Alerta", "Alta", "//Perfil/UltimosD", TimeSpan.FromDays(1));
+                    await AgregarNotificacion(Token, "Información complementaria digitalización", "⚠️ Información urgente requerida. Faltan datos complementarios esenciales. Por tu seguridad y la de todos, completa esta información inmediatamente.", "Alerta", "Alta", "//Perfil/DigiUsuarioEdita", TimeSpan.FromDays(1));
                 }
              
             }

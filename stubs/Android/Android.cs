@@ -155,7 +155,24 @@ namespace Android.App
     {
         public Intent Intent { get; private set; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
+        internal static readonly Dictionary<(int, Type), PendingIntent> Registrados = new Dictionary<(int, Type), PendingIntent>();
+
+        /// <summary>As on Android: one PendingIntent per request code and activity; UpdateCurrent hands it the new extras.</summary>
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            lock (Registrados)
+            {
+                if (!Registrados.TryGetValue((requestCode, intent.Tipo), out var pendiente))
+                {
+                    Registrados[(requestCode, intent.Tipo)] = pendiente = new PendingIntent { Intent = intent };
+                }
+                else if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                {
+                    pendiente.Intent = intent;
+                }
+                return pendiente;
+            }
+        }
     }
 
     public class Notification

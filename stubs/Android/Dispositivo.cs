@@ -67,6 +67,7 @@ namespace Android.Simulado
             lock (Toast.Mostrados) Toast.Mostrados.Clear();
             lock (Popup.Abiertos) Popup.Abiertos.Clear();
             Canales.Clear();
+            lock (PendingIntent.Registrados) PendingIntent.Registrados.Clear();
             Posicion = null;
             Permisos = PermissionStatus.Granted;
             Actividad = null;

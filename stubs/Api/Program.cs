@@ -234,10 +234,11 @@ app.MapPost("/api/ValidarCodigoCorreo", async (HttpRequest r) =>
     return Resp(true, "Correo confirmado correctamente");
 });
 
-app.MapGet("/api/ProcesosIni/CorreoRegistro", (HttpRequest r) =>
+app.MapPost("/api/ProcesosIni/CorreoRegistro", async (HttpRequest r) =>
 {
-    var u = E.PorCorreo(Q(r, "Correo"));
-    if (u == null || u.Password != Q(r, "Contrase") || !u.CorreoConfirmado || u.Bloqueado)
+    var c = await Cuerpo(r);
+    var u = E.PorCorreo(Texto(c, "Correo"));
+    if (u == null || u.Password != Texto(c, "Contrase") || !u.CorreoConfirmado || u.Bloqueado)
     {
         return Results.Unauthorized();
     }
@@ -551,16 +552,7 @@ app.MapPost("/api/SolbeMex/CargarSolicitudesSolbeMex", (HttpRequest r) =>
     return u.Capacitado_Aprobado ? Json(E.Stores.Where(s => s.iddomicialiario == null && s.Estado == "Pendiente").ToList()) : Prohibido();
 });
 
-IResult Asignadas(HttpRequest r, string? token)
-{
-    if (Quien(r, token) is not { } u)
-    {
-        return Results.Unauthorized();
-    }
-    return Json(E.Stores.Where(s => s.iddomicialiario == u.Id && s.Estado == "Asignado").ToList());
-}
-app.MapGet("/api/SolbeMex/CargarSolicitudesSolbeMexAsig", (HttpRequest r) => Asignadas(r, null));
-app.MapGet("/api/SolbeMex/CargarSolicitudesSolbeMexAsig{token}", (HttpRequest r, string token) => Asignadas(r, token));
+Get("/api/SolbeMex/CargarSolicitudesSolbeMexAsig", (u, r) => Json(E.Stores.Where(s => s.iddomicialiario == u.Id && s.Estado == "Asignado").ToList()));
 
 Get("/api/SolbeMexDomiAsig/DatosVenta", (u, r) =>
 {

@@ -117,10 +117,30 @@ public class PruebasEntregas : PruebaTelefono
     }
 
     [Fact]
+    public void Tras_una_solicitud_otra_que_no_carga_no_abre_la_anterior()
+    {
+        GestionarPrimera();
+        Dispositivo.Atras();
+        Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
+        Dispositivo.Esperar(() => Filas() == 2, "las dos solicitudes que quedan");
+        Servidor.Cambiar(Usuario, new { Capacitado_Aprobado = true });
+        new HttpClient().GetStringAsync("https://api.entregas.example/api/SolbeMex/AsignarDomi?Token=" + Servidor.Token(Usuario, "Usuario2024") + "&Idstore=2").Wait();
+
+        Dispositivo.Tocar("Entrega #");
+
+        Dispositivo.EsperarAlerta("No se pudo cargar la información del domicilio.");
+        Assert.IsType<Vistas.Inicial.Index>(Dispositivo.Pagina);
+    }
+
+    [Fact]
     public void Entregar_notifica_llegada_y_sin_foto_no_entrega_y_con_foto_registra_la_entrega()
     {
         GestionarPrimera();
 
+        Servidor.Cambiar(Domiciliario, new { Bloqueado = true });
+        Dispositivo.Tocar("Notificar llegada");
+        Dispositivo.EsperarAlerta("No se pudo notificar la llegada.");
+        Servidor.Cambiar(Domiciliario, new { Bloqueado = false });
         Dispositivo.Tocar("Notificar llegada");
         Dispositivo.EsperarAlerta("El cliente fue notificado de tu llegada.");
         Assert.True((bool)Venta(101)["Llegada_Punto_E"]);

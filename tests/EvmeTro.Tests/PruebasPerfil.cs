@@ -489,11 +489,11 @@ public class PruebasPerfil : PruebaTelefono
         Dispositivo.Tocar("Guardar");
         Dispositivo.EsperarTexto("Ingrese el número");
         Assert.Equal("3001112299", (string)Servidor.Usuario(Admin)["NumeroP"]);
-        Dispositivo.Escribir("txtnumerop", "3009990000");
+        Dispositivo.Escribir("txtnumerop", "+573009990000");
         Dispositivo.Tocar("Guardar");
 
         Dispositivo.EsperarPagina<Vistas.Configuracion.Privacidad.Privacidad>(30);
-        Assert.Equal("3009990000", (string)Servidor.Usuario(Admin)["NumeroP"]);
+        Assert.Equal("+573009990000", (string)Servidor.Usuario(Admin)["NumeroP"]);
     }
 
     [Fact]

@@ -165,6 +165,17 @@ public class PruebasShell : PruebaTelefono
 
         Dispositivo.CerrarPopup();
         Dispositivo.Esperar(() => EnServidor(Usuario, "Información complementaria digitalización") == 1, "el aviso de digitalización en el servidor");
+        Assert.Contains(Servidor.Estado()["Notificaciones"], n => (string)n["Titulo"] == "Información complementaria digitalización" && (string)n["RutaDestino"] == "//Perfil/DigiUsuarioEdita");
+    }
+
+    [Fact]
+    public void Un_perfil_sin_rol_guarda_lo_demas_y_la_cabecera_muestra_el_correo()
+    {
+        Servidor.Cambiar(Usuario, new { Rol = (string)null });
+        EncenderComo(Usuario, "Usuario2024");
+
+        AbrirMenuCargado(Laura);
+        Dispositivo.EsperarTexto("usuario@evmetro.example");
     }
 
     [Fact]
@@ -188,6 +199,8 @@ public class PruebasShell : PruebaTelefono
     {
         EncenderComo(Usuario, "Usuario2024");
         Dispositivo.EsperarTexto(Aviso);
+        Dispositivo.CerrarPopup();
+        Dispositivo.EsperarTexto(AvisoDigitalizacion);
         var vence = DateTime.Now.AddSeconds(10);
 
         Dispositivo.SegundoPlano();
@@ -199,6 +212,7 @@ public class PruebasShell : PruebaTelefono
         Dispositivo.PrimerPlano();
         var notificacion = Publicada(Aviso);
         Assert.Equal("Esta información es esencial para la seguridad de todos.", notificacion.Texto);
+        Assert.NotNull(Publicada(AvisoDigitalizacion));
 
         Dispositivo.TocarNotificacion(notificacion);
         Dispositivo.EsperarPagina<UltimosD>();

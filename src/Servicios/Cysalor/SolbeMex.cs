@@ -11,14 +11,14 @@ using static EvmeTro.Servicios.Cysalor.SolbeMex;
 namespace EvmeTro.Servicios.Cysalor
 {
     /// <summary>
-    /// Client for the delivery API. The result fields are shared by every call on one instance, so
-    /// a failed call returns whatever an earlier call stored.
+    /// Client for the delivery API. The result fields are shared by every call on one instance; a
+    /// failed call returns false or null, not what an earlier call stored.
     /// </summary>
     public class SolbeMex
     {
         /// <summary>
         /// Holds the last parsed bool from NotificarLlegada, AsignarDomiciliario or
-        /// ComentarioLlegada, so it can carry a true from one of them into a later failed call.
+        /// ComentarioLlegada; a failed call returns false whatever it holds.
         /// </summary>
         bool result;
         List<SolbeMexs> Stores;
@@ -62,13 +62,12 @@ namespace EvmeTro.Servicios.Cysalor
 
         }
         /// <summary>
-        /// The token goes both in the URL path and in the Bearer header. Null is returned on
+        /// The token goes both in the query and in the Bearer header. Null is returned on
         /// failure, as in CargarSolicitudesDomi.
         /// </summary>
         public async Task<List<SolbeMexs>> CargarSolicitudesDomiAsig(string Token)
         {
-            // The token is joined straight onto the path with no separator and no escaping.
-            string url = "https://api.entregas.example/api/SolbeMex/CargarSolicitudesSolbeMexAsig" + Token;
+            string url = "https://api.entregas.example/api/SolbeMex/CargarSolicitudesSolbeMexAsig?Token=" + Token;
             using var httpClient = new HttpClient();
 
             try
@@ -95,8 +94,8 @@ namespace EvmeTro.Servicios.Cysalor
 
         }
         /// <summary>
-        /// Only a 200 response updates domi. Any other status returns the previous value, or null
-        /// if nothing has been loaded yet. Network errors are not caught and reach the caller.
+        /// Only a 200 response updates domi. Any other status returns null. Network errors are not
+        /// caught and reach the caller.
         /// </summary>
         public async Task<ModeloDomi> CargarModeloVenta(string Token, int idv)
         {
@@ -124,7 +123,7 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return domi;
+            return response.StatusCode == HttpStatusCode.OK ? domi : null;
         }
         /// <summary>
         /// Only Idv is sent. The idv parameter is never used.
@@ -144,7 +143,7 @@ namespace EvmeTro.Servicios.Cysalor
             HttpResponseMessage response = await httpClient.SendAsync(request);
 
 
-            // Only an exact 200 counts. Other 2xx codes fall through to the stored result.
+            // Only an exact 200 counts. Other 2xx codes return false.
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 var Result = await response.Content.ReadAsStringAsync();
@@ -154,11 +153,10 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return result;
+            return response.StatusCode == HttpStatusCode.OK && result;
         }
         /// <summary>
-        /// Returns the server's bool on 200. Otherwise it returns the shared result field, which
-        /// starts false.
+        /// Returns the server's bool on 200, otherwise false.
         /// </summary>
         public async Task<bool> AsignarDomiciliario(string Token, int Idstore)
         {
@@ -183,10 +181,10 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return result;
+            return response.StatusCode == HttpStatusCode.OK && result;
         }
         /// <summary>
-        /// Keeps the last loaded item in lventas, so a non-200 reply repeats the previous item.
+        /// Keeps the last loaded item in lventas; a non-200 reply returns null.
         /// </summary>
         public async Task<ListaVentas> CargarEstado(string Token, int idlv)
         {
@@ -211,12 +209,11 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return lventas;
+            return response.StatusCode == HttpStatusCode.OK ? lventas : null;
         }
 
         /// <summary>
-        /// Shares the Store field, so a non-200 reply returns the store from the last successful
-        /// call.
+        /// Shares the Store field; a non-200 reply returns null.
         /// </summary>
         public async Task<SolbeMexs> CargarEstadoStore(string Token, int Idstore)
         {
@@ -241,16 +238,14 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return Store;
+            return response.StatusCode == HttpStatusCode.OK ? Store : null;
         }
         /// <summary>
-        /// Only the comment is escaped. A null comment is sent as an empty value. Filename goes
-        /// into the query raw.
+        /// The comment and Filename are escaped. A null comment is sent as an empty value.
         /// </summary>
         public async Task<bool> ComentarioLlegada(string Token, int Idv, string ComentarioEntrega, string Filename)
         {
-            // Spaces or '&' in Filename would break the query or split it into extra parameters.
-            string url = "https://api.entregas.example/api/SolbeMexCysalor/ComentarioEntrega?Token=" + Token + "&Idv=" + Idv + "&Comentario=" + Uri.EscapeDataString(ComentarioEntrega ?? string.Empty) + "&ComprobanteEntrega=" + Filename;
+            string url = "https://api.entregas.example/api/SolbeMexCysalor/ComentarioEntrega?Token=" + Token + "&Idv=" + Idv + "&Comentario=" + Uri.EscapeDataString(ComentarioEntrega ?? string.Empty) + "&ComprobanteEntrega=" + Uri.EscapeDataString(Filename);
 
             HttpRequestMessage request = new HttpRequestMessage();
             request.Method = HttpMethod.Get;
@@ -272,7 +267,7 @@ namespace EvmeTro.Servicios.Cysalor
 
 
             }
-            return result;
+            return response.StatusCode == HttpStatusCode.OK && result;
         }
 
 
