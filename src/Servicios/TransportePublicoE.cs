@@ -43,8 +43,7 @@ namespace EvmeTro.Servicios
             return empresas;
         }
         /// <summary>
-        /// Loads a vehicle record by plate and document. A non-200 response returns whatever
-        /// vehicle this instance loaded before.
+        /// Loads a vehicle record by plate and document. A non-200 response returns null.
         /// </summary>
         public async Task<ModeloVehiculo> CargarVehiculo(string Token, string Placa, string DocumentoP)
         {
@@ -61,7 +60,7 @@ namespace EvmeTro.Servicios
                 var respuestaJson = JsonConvert.DeserializeObject<ModeloVehiculo>(respuestaJsonString);
                 vehiculo = respuestaJson;
             }
-            return vehiculo;
+            return respuesta.StatusCode == HttpStatusCode.OK ? vehiculo : null;
         }
         /// <summary>
         /// Updates a driver's address, mobile and email. Returns the server's boolean on 200 OK and
