@@ -64,9 +64,10 @@ namespace EvmeTro
                         string ciudad = placemark.Locality;
 
                         // The country and city are stored before the labels are set, so other
-                        // screens can read the last known location.
-                        await SecureStorage.SetAsync("pais", pais);
-                        await SecureStorage.SetAsync("ciudad", ciudad);
+                        // screens can read the last known location; a name the placemark lacks is
+                        // stored empty.
+                        await SecureStorage.SetAsync("pais", pais ?? "");
+                        await SecureStorage.SetAsync("ciudad", ciudad ?? "");
 
                         ShellCiudad.Text = ciudad;
                         ShellPais.Text = pais;

@@ -130,7 +130,7 @@ namespace EvmeTro
                 {
                     response = await cliente.PostAsync(url, jsonContent);
                 }
-                catch (HttpRequestException)
+                catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
                 {
                     lbrespuesta.IsVisible = true;
                     lbrespuesta.TextColor = Colors.Red;
@@ -142,7 +142,18 @@ namespace EvmeTro
                 if (response.IsSuccessStatusCode)
                 {
                     var responseData = await response.Content.ReadAsStringAsync();
-                    var loginResponse = JsonConvert.DeserializeObject<LoginResponse>(responseData);
+                    LoginResponse loginResponse;
+                    try
+                    {
+                        loginResponse = JsonConvert.DeserializeObject<LoginResponse>(responseData);
+                    }
+                    catch (JsonException)
+                    {
+                        lbrespuesta.IsVisible = true;
+                        lbrespuesta.TextColor = Colors.Red;
+                        lbrespuesta.Text = "Error de conexión con el servidor";
+                        return;
+                    }
 
                     // A null body and exito false both report wrong credentials.
                     if (loginResponse != null && loginResponse.exito)

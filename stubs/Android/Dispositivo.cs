@@ -2,6 +2,7 @@
 // links, dialled numbers, position, permissions, alerts, notifications, toasts) and what a person
 // does with its screen: read it, type, tap, pick, answer, go back, leave the app and come back.
 using System.Collections.Concurrent;
+using System.Globalization;
 using Android.App;
 using Android.Content;
 using CommunityToolkit.Maui.Alerts;
@@ -48,6 +49,8 @@ namespace Android.Simulado
         public static List<Exception> Fallos { get; } = new List<Exception>();
         public static Lugar Posicion { get; set; }
         public static PermissionStatus Permisos { get; set; } = PermissionStatus.Granted;
+        /// <summary>How long the app's requests wait for an answer (HttpClient's own when null): a slow network.</summary>
+        public static TimeSpan? Espera { get; set; }
         public static List<string> Toasts => Toast.Mostrados;
         public static Activity Actividad { get; internal set; }
 
@@ -69,6 +72,8 @@ namespace Android.Simulado
             Canales.Clear();
             Posicion = null;
             Permisos = PermissionStatus.Granted;
+            Espera = null;
+            CultureInfo.DefaultThreadCurrentCulture = null;
             Actividad = null;
         }
 

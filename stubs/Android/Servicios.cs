@@ -1,6 +1,7 @@
 // Stand-in for the phone's device services that MAUI's Essentials leave unimplemented on a plain
 // .NET build: secure storage, camera, file picker, launcher, dialer, location, geocoding, app
-// package files and permissions. Each answers from the device's state in Dispositivo.
+// package files, permissions and how long the network lets a request wait. Each answers from the
+// device's state in Dispositivo.
 using System.Reflection;
 using HarmonyLib;
 using Microsoft.Maui.ApplicationModel;
@@ -36,6 +37,10 @@ namespace Android.Simulado
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(InvocarEnHiloPrincipal), BindingFlags.NonPublic | BindingFlags.Static)));
             harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.NonPublic | BindingFlags.Instance),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AbrirArchivo), BindingFlags.NonPublic | BindingFlags.Static)));
+            foreach (var constructor in typeof(HttpClient).GetConstructors())
+            {
+                harmony.Patch(constructor, postfix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(Red), BindingFlags.NonPublic | BindingFlags.Static)));
+            }
             harmony.Patch(typeof(MauiAppBuilder).GetMethod(nameof(MauiAppBuilder.Build)),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AntesDeConstruir), BindingFlags.NonPublic | BindingFlags.Static)));
         }
@@ -68,6 +73,15 @@ namespace Android.Simulado
             return false;
         }
 
+        /// <summary>The phone's network: with Dispositivo.Espera set, a request that gets no answer by then times out.</summary>
+        static void Red(HttpClient __instance)
+        {
+            if (Dispositivo.Espera is TimeSpan espera)
+            {
+                __instance.Timeout = espera;
+            }
+        }
+
         static void AntesDeConstruir(MauiAppBuilder __instance) => Plataforma.RegistrarServicios(__instance.Services);
     }
 
@@ -91,9 +105,13 @@ namespace Android.Simulado
     {
         public bool IsCaptureSupported => true;
 
-        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Dispositivo.Capturar(Dispositivo.Camara);
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Tomar();
 
-        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Dispositivo.Capturar(Dispositivo.Camara);
+        public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Tomar();
+
+        /// <summary>As on Android, the camera opens only with its permission granted.</summary>
+        static Task<FileResult> Tomar() => Dispositivo.Permisos == PermissionStatus.Granted ? Dispositivo.Capturar(Dispositivo.Camara)
+            : Task.FromException<FileResult>(new PermissionException("Camera permission was not granted: " + Dispositivo.Permisos));
 
         public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Dispositivo.Capturar(Dispositivo.Archivos);
 

@@ -74,6 +74,19 @@ public class PruebasEntregas : PruebaTelefono
             Dispositivo.Tocar("Completa información bancaria");
             Dispositivo.EsperarPagina<InfoBanca>();
         }
+        if (falta == "CuentaBancaria")
+        {
+            // The account given and back home: the prompt goes and the courier can activate.
+            Dispositivo.EsperarTexto("¿Número de cuenta?");
+            Dispositivo.Escribir("¿Número de cuenta?", "3001234567");
+            Dispositivo.Tocar("Continuar");
+            Dispositivo.EsperarPagina<CertificadoCuenta>();
+            Dispositivo.Atras();
+            Dispositivo.EsperarPagina<InfoBanca>();
+            Dispositivo.Atras();
+            Dispositivo.EsperarTexto(Activarse);
+            Assert.DoesNotContain("Completa información bancaria", Dispositivo.Texto());
+        }
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Android.Simulado;
 using Microsoft.Maui.Controls;
 using EvmeTro.Vistas.Configuracion;
@@ -157,6 +158,7 @@ public class PruebasPerfil : PruebaTelefono
     [Fact]
     public void UltimosD_muestra_lo_guardado_y_al_guardar_abre_DigiUsuarioEdita()
     {
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
         AbrirActualizar(Admin, "Admin2024", "Actualizar datos complementarios");
         Dispositivo.EsperarPagina<UltimosD>();
 
@@ -172,6 +174,15 @@ public class PruebasPerfil : PruebaTelefono
         Assert.Equal("52100201", (string)admin["Documento"]);
         Assert.Equal("1986-04-12", (string)admin["Fecha_Nacimiento"]);
         Assert.Equal("52100201", Dispositivo.Almacen["Documento"]);
+
+        // The phone's language changes: the page still reads when the data was last changed.
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-CO");
+        Dispositivo.Atras();
+        Dispositivo.EsperarPagina<UltimosD>();
+        Dispositivo.Atras();
+        Dispositivo.EsperarPagina<ActualizaUsuario>();
+        Dispositivo.Tocar("Actualizar datos complementarios");
+        Dispositivo.EsperarTexto("solo puedes editar tu información sensible una vez cada 30 días");
     }
 
     /// <summary>Taps (if a button is given), waits for the banner with that message and for it to go.</summary>
@@ -239,6 +250,9 @@ public class PruebasPerfil : PruebaTelefono
         Dispositivo.EsperarPagina<DigiUsuarioEdita>();
 
         Aviso("✅ Continuar", "Falta Documento Parte Frontal");
+        Dispositivo.Permisos = Microsoft.Maui.ApplicationModel.PermissionStatus.Denied;
+        Aviso("🪪 Documento DNI (Frontal)", "No se pudo abrir la cámara");
+        Dispositivo.Permisos = Microsoft.Maui.ApplicationModel.PermissionStatus.Granted;
         Capturar("🪪 Documento DNI (Frontal)", "Modificar Documento DNI (Frontal)");
         Aviso("✅ Continuar", "Falta Documento Parte Trasera");
         Capturar("🪪 Documento DNI (Trasera)", "Modificar Documento DNI (Trasera)");

@@ -53,7 +53,13 @@ public class PruebasSesion : PruebaTelefono
         Dispositivo.EsperarTexto("Usuario o contraseña incorrecta");
         Assert.False(Dispositivo.Almacen.ContainsKey("TokenUser") && Dispositivo.Almacen["TokenUser"] != "");
 
+        // A slow network: the request times out and the page says so.
+        Dispositivo.Espera = TimeSpan.FromMilliseconds(1);
         Dispositivo.Escribir("Contraseña", "Usuario2024");
+        Dispositivo.Tocar("Iniciar sesion");
+        Dispositivo.EsperarTexto("Error de conexión con el servidor");
+        Dispositivo.Espera = null;
+
         Dispositivo.Tocar("Iniciar sesion");
         Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
         Assert.IsType<AppShell>(Plataforma.Ventana.Page);

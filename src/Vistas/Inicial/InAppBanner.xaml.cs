@@ -13,6 +13,8 @@ public partial class InAppBanner : ContentView
     /// </summary>
     private Func<Task>? _accion;
     private readonly IAudioManager _audioManager;
+    // Counts the banners shown, so only the latest one's timer hides the view.
+    private int _mostrados;
 
     public InAppBanner()
     {
@@ -30,6 +32,7 @@ public partial class InAppBanner : ContentView
             string? sonido = null,
             Microsoft.Maui.Graphics.Color? colorFondo = null)
     {
+        int mostrado = ++_mostrados;
         BannerTitulo.Text = titulo;
         BannerMensaje.Text = mensaje;
         // An empty or blank image path falls back to the bundled taxi picture.
@@ -86,8 +89,9 @@ public partial class InAppBanner : ContentView
         // ⏳ Ocultar automáticamente
         await Task.Delay(tiempo);
         // Runs even if the banner was already closed by hand, replaying the hide animation on a
-        // hidden view.
-        await Ocultar();
+        // hidden view; skipped when a newer banner was shown meanwhile, whose own timer hides it.
+        if (mostrado == _mostrados)
+            await Ocultar();
     }
 
     public async Task Ocultar()

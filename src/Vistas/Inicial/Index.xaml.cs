@@ -69,11 +69,13 @@ public partial class Index : ContentPage
             string NombreBanco = await SecureStorage.GetAsync("NombreBanco");
             string CuentaBancaria = await SecureStorage.GetAsync("CuentaBancaria");
             string FechaActualizacion = await SecureStorage.GetAsync("FechaActualizacionCCuentaB");
-            // Any one of the three stored values missing counts as incomplete bank details.
+            // Any one of the three stored values missing counts as incomplete bank details; with all
+            // three the prompt is hidden again, for example on return from InfoBanca.
             if (string.IsNullOrEmpty(NombreBanco) || string.IsNullOrEmpty(CuentaBancaria) || string.IsNullOrEmpty(FechaActualizacion))
             {
                 btninfobancaria.IsVisible = true;
             }
+            else { btninfobancaria.IsVisible = false; }
             // The activate button appears only for approved workers whose bank data is complete;
             // it depends on btninfobancaria.IsVisible being set just above, so this check must
             // stay after it.
@@ -123,9 +125,9 @@ public partial class Index : ContentPage
 
         Lssolbemex.ItemsSource = await lg.CargarSolicitudesDomi(tokenU);
         var itemsSourceTransporte = Lssolbemex.ItemsSource as IList;
-        // Shows the list only when it has items; an empty result never hides it again, so a list
-        // made visible earlier stays visible.
-        if (itemsSourceTransporte != null && itemsSourceTransporte.Count > 0 && BloqueoNuevaS == false)
+        // Shows the list only when it has items and the worker is still active; an empty result
+        // never hides it again, so a list made visible earlier stays visible.
+        if (itemsSourceTransporte != null && itemsSourceTransporte.Count > 0 && BloqueoNuevaS == false && estaActivo)
         {
             linea1.IsVisible = true;
             Lssolbemex.IsVisible = true;

@@ -62,7 +62,7 @@ public partial class ActualizarCorreo : ContentPage
                 {
                     txtCodigo.IsVisible = true;
                     btnvalidacodigoco.IsVisible = true;
-                    await MostrarBanner("Código enviado a: " + nuevoCorreo, Colors.Red);
+                    await MostrarBanner("Código enviado a: " + nuevoCorreo, Colors.DarkGreen);
                     txtCorreo.IsVisible = false;
                     btnActualizarCorreo.IsVisible = false;
                 }

@@ -39,8 +39,17 @@ public partial class DigiUsuarioEdita : ContentPage
         await btncedulafrontal.FadeTo(0, 1000);
         await btncedulafrontal.FadeTo(1, 1000);
         // A cancelled capture returns null and neither branch runs, leaving the previous state and
-        // button text unchanged.
-        var photo = await MediaPicker.CapturePhotoAsync();
+        // button text unchanged; a camera that cannot open (permission denied) shows a banner.
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await MostrarBanner("No se pudo abrir la cámara", Microsoft.Maui.Graphics.Colors.Red);
+            return;
+        }
         // The file name doubles as the "already uploaded" marker: empty means first capture (note
         // says Registrado), non-empty means a replacement (Modificado). It is set before the
         // upload, so a failed first upload still marks later attempts as modifications.
@@ -64,9 +73,10 @@ public partial class DigiUsuarioEdita : ContentPage
             CCedulaFrontal = result;
             await btncedulafrontal.FadeTo(0, 1000);
             btncedulafrontal.Text = "Modificar Documento DNI (Frontal) ";
-            // The check icon is only set on the first capture; replacements keep whatever icon is
+            // The check icon is set only by a successful upload; a failed one keeps whatever icon is
             // already shown.
-            btncedulafrontal.ImageSource = "https://cdn.example/iconos/chulo.PNG";
+            if (result)
+                btncedulafrontal.ImageSource = "https://cdn.example/iconos/chulo.PNG";
             await btncedulafrontal.FadeTo(1, 1000);
 
         }
@@ -85,6 +95,8 @@ public partial class DigiUsuarioEdita : ContentPage
             CCedulaFrontal = result;
             await btncedulafrontal.FadeTo(0, 1000);
             btncedulafrontal.Text = "Modificar Documento DNI (Frontal) ";
+            if (result)
+                btncedulafrontal.ImageSource = "https://cdn.example/iconos/chulo.PNG";
             await btncedulafrontal.FadeTo(1, 1000);
         }
     }
@@ -94,7 +106,16 @@ public partial class DigiUsuarioEdita : ContentPage
         string Token = await SecureStorage.GetAsync("TokenUser");
         await btncedulatrasera.FadeTo(0, 1000);
         await btncedulatrasera.FadeTo(1, 1000);
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await MostrarBanner("No se pudo abrir la cámara", Microsoft.Maui.Graphics.Colors.Red);
+            return;
+        }
         if (photo != null && CedulaTrasera == string.Empty)
         {
 
@@ -111,7 +132,8 @@ public partial class DigiUsuarioEdita : ContentPage
             CCedulaTrasera = result;
             await btncedulatrasera.FadeTo(0, 1000);
             btncedulatrasera.Text = "Modificar Documento DNI (Trasera)";
-            btncedulatrasera.ImageSource = "https://cdn.example/iconos/chulo.PNG";
+            if (result)
+                btncedulatrasera.ImageSource = "https://cdn.example/iconos/chulo.PNG";
             await btncedulatrasera.FadeTo(1, 1000);
 
         }
@@ -133,6 +155,8 @@ public partial class DigiUsuarioEdita : ContentPage
             CedulaTrasera = photo.FileName;
             await btncedulatrasera.FadeTo(0, 1000);
             btncedulatrasera.Text = "Modificar Documento DNI (Trasera)";
+            if (result)
+                btncedulatrasera.ImageSource = "https://cdn.example/iconos/chulo.PNG";
             await btncedulatrasera.FadeTo(1, 1000);
         }
     }

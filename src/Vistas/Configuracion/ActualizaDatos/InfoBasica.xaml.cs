@@ -29,8 +29,8 @@ public partial class InfoBasica : ContentPage
     }
 
     /// <summary>
-    /// Runs on the UI thread; each await keeps the page live, so a second tap can send another
-    /// update while the first is pending.
+    /// Runs on the UI thread; each await keeps the page live, so the button is disabled while an
+    /// update is pending and enabled again only when it fails.
     /// </summary>
     private async void btnguadarinfo_Clicked(object sender, EventArgs e)
     {
@@ -41,6 +41,7 @@ public partial class InfoBasica : ContentPage
         }
         else
         {
+            btnguadarinfo.IsEnabled = false;
             string getToken = await SecureStorage.GetAsync("TokenUser");
             Models.Login.Respuesta result = await lg.ActualizarNombre(getToken,txtnombreuser.Text);
             // On success the name is stored locally, then the 4-second banner plays before leaving
@@ -54,6 +55,7 @@ public partial class InfoBasica : ContentPage
             }
             else
             {
+                btnguadarinfo.IsEnabled = true;
                 await MostrarBanner(result.Mensaje, Colors.Red);
             }
         }

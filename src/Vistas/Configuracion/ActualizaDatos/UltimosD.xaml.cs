@@ -19,7 +19,6 @@ public partial class UltimosD : ContentPage
     public UltimosD()
     {
         InitializeComponent();
-        CargarDatos();
 
         Items2 = new ObservableCollection<string> { "Genero", "Masculino", "Femenino" };
         Items3 = new ObservableCollection<string> { "Tipo de DNI", "Cédula de Ciudadanía", "Cédula de Extranjería", "Permiso especial de permanencia" };
@@ -27,6 +26,7 @@ public partial class UltimosD : ContentPage
         // Asignar los datos al Picker
         txtgenero.ItemsSource = Items2;
         txttipod.ItemsSource = Items3;
+        CargarDatos();
     }
 
     /// <summary>
@@ -44,8 +44,8 @@ public partial class UltimosD : ContentPage
     }
 
     /// <summary>
-    /// async void: the constructor does not wait, so the picker lists are assigned after this
-    /// starts, and an exception here is not caught by the caller.
+    /// async void: the constructor does not wait, so an exception here is not caught by the
+    /// caller. The picker lists are assigned before it starts, so the stored selections find them.
     /// </summary>
     public async void CargarDatos()
     {
@@ -136,9 +136,9 @@ public partial class UltimosD : ContentPage
                 await SecureStorage.SetAsync("TipoD", tipoDocumento);
                 await SecureStorage.SetAsync("Documento", documento);
                 await SecureStorage.SetAsync("Fecha_Nacimiento", fecha);
-                // The lock starts from local time written in the current culture format, and the
-                // DateTime.Parse on load reads it back with the same culture.
-                await SecureStorage.SetAsync("FechaActualizacion", DateTime.Now.ToString());
+                // The lock starts from local time written as the server writes it (ISO 8601), which
+                // the DateTime.Parse on load reads in any culture.
+                await SecureStorage.SetAsync("FechaActualizacion", DateTime.Now.ToString("s"));
 
                 await MostrarBanner("Datos actualizados correctamente", Colors.DarkGreen);
                 await Shell.Current.GoToAsync("DigiUsuarioEdita");

@@ -56,10 +56,10 @@ public partial class InfoDomi : ContentPage
                     string pais = placemark.CountryName;
                     string ciudad = placemark.Locality;
 
-                    // CountryName and Locality can be null for some placemarks, and both are
-                    // stored as returned.
-                    await SecureStorage.SetAsync("pais", pais);
-                    await SecureStorage.SetAsync("ciudad", ciudad);
+                    // CountryName and Locality can be null for some placemarks; a missing one is
+                    // stored empty.
+                    await SecureStorage.SetAsync("pais", pais ?? "");
+                    await SecureStorage.SetAsync("ciudad", ciudad ?? "");
 
                     lbciudad.Text = ciudad;
                     lbpais.Text = pais;
