@@ -75,7 +75,10 @@ public partial class Index : ContentPage
             {
                 btninfobancaria.IsVisible = true;
             }
-            else { btninfobancaria.IsVisible = false; }
+            else
+            {
+                btninfobancaria.IsVisible = false;
+            }
             // The activate button appears only for approved workers whose bank data is complete;
             // it depends on btninfobancaria.IsVisible being set just above, so this check must
             // stay after it.
