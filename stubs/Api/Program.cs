@@ -493,7 +493,7 @@ app.MapPost("/api/Upload/UploadFile", async (HttpRequest r) =>
     var form = await r.ReadFormAsync();
     var archivo = form.Files.GetFile("file");
     string? nombre = Vacio(form["Nombre"].ToString());
-    if (archivo == null || nombre == null)
+    if (archivo == null || archivo.Length == 0 || nombre == null)
     {
         return Resp(false, "Faltan el archivo o su nombre", 400);
     }

@@ -102,14 +102,20 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // The name is recorded before the upload and whatever UploadVideoAsync returns. From
-            // here on the video counts as attached for validation, and the next capture goes to
+            // The name is recorded before the upload and cleared again if UploadVideoAsync fails.
+            // Once kept, the video counts as attached for validation, and the next capture goes to
             // ActualizarVideo.
             filenamevideo = photo.FileName;
             // The description and the local date and time are appended to the query string as they
             // are.
-            await UploadVideoAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/VideoUpload/Upload?Token=" + Token + "&Nombre=Video validación inicial" +
-                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadVideoAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/VideoUpload/Upload?Token=" + Token + "&Nombre=Video validación inicial" +
+                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                filenamevideo = string.Empty;
+                btncapvideo.Text = "Video (valida tu identidad)";
+                await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                return;
+            }
 
             //Cambiar imagen
             await btncapvideo.FadeTo(0, 1000);
@@ -132,8 +138,13 @@ public partial class DigitalizaDocumentos : TabbedPage
             byte[] imageBytes = memoryStream.ToArray();
             // The replace call sends the name stored by the previous capture, so the server can
             // find the file it is replacing.
-            await UploadVideoAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/VideoUpload/ActualizarVideo?Token=" + Token + "&filename=" + filenamevideo +
-                "&Modificaciones=Modificado por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadVideoAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/VideoUpload/ActualizarVideo?Token=" + Token + "&filename=" + filenamevideo +
+                "&Modificaciones=Modificado por usuario propio fecha: " + DateTime.Now))
+            {
+                btncapvideo.Text = "Modificar Video (valida tu identidad)";
+                await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                return;
+            }
             // Updated only after the call, because the URL above has to carry the old name, not
             // the new one.
             filenamevideo = photo.FileName;
@@ -171,11 +182,17 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Stored before the upload, whatever UploadImageAsync returns, so the front side
-            // passes validation once a photo exists.
+            // Stored before the upload and cleared again if UploadImageAsync fails, so the front
+            // side passes validation once a photo is uploaded.
             CedulaFrontal = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Cedula frontal" +
-                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Cedula frontal" +
+                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                CedulaFrontal = string.Empty;
+                btncedulafrontal.Text = "Documento DNI (Frontal)";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
             //Cambiar imagen
@@ -197,7 +214,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             byte[] imageBytes = memoryStream.ToArray();
             // CedulaFrontal still holds the previous name here, which tells the server which
             // stored image to replace.
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + CedulaFrontal + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + CedulaFrontal + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btncedulafrontal.Text = "Modificar Documento DNI (Frontal) ";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             CedulaFrontal = photo.FileName;
             //Cambiar imagen
             await btncedulafrontal.FadeTo(0, 1000);
@@ -232,10 +254,16 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Set before the upload, whatever it returns, like the other captures.
+            // Set before the upload and cleared if it fails, like the other captures.
             CedulaTrasera = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Cedula trasera" +
-                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Cedula trasera" +
+                "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                CedulaTrasera = string.Empty;
+                btncedulatrasera.Text = "Documento DNI (Trasera)";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
 
@@ -257,7 +285,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
             // The previous name goes in the URL before the field takes the new one.
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + CedulaTrasera + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + CedulaTrasera + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btncedulatrasera.Text = "Modificar Documento DNI (Trasera)";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             CedulaTrasera = photo.FileName;
             //Cambiar imagen
             await btncedulatrasera.FadeTo(0, 1000);
@@ -283,7 +316,7 @@ public partial class DigitalizaDocumentos : TabbedPage
 
             var fileContent = new ByteArrayContent(imageBytes);
             // This content type is what the image part is sent with.
-            fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
+            fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("image/jpeg");
 
             content.Add(fileContent, "file", fileName);
 
@@ -353,9 +386,15 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Recorded before the upload, whatever it returns.
+            // Recorded before the upload, cleared again if it fails.
             filesoat = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=SOAT" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=SOAT" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                filesoat = string.Empty;
+                btnsoat.Text = "Seguro Obligatorio SOAT";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
             //Cambiar imagen
@@ -376,7 +415,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
             // Sends the old name, then keeps the new one.
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filesoat + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filesoat + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btnsoat.Text = "Modificar SOAT";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             filesoat = photo.FileName;
             //Cambiar imagen
             await btnsoat.FadeTo(0, 1000);
@@ -409,9 +453,15 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Recorded before the upload, whatever it returns.
+            // Recorded before the upload, cleared again if it fails.
             filetecno = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Tecno Mecanica" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Tecno Mecanica" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                filetecno = string.Empty;
+                btntecnom.Text = "Revisión Tecno Mecánica";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
             //Cambiar imagen
@@ -431,7 +481,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filetecno + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filetecno + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btntecnom.Text = "Modificar Revisión Tecno";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             filetecno = photo.FileName;
             //Cambiar imagen
             await btntecnom.FadeTo(0, 1000);
@@ -464,9 +519,15 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Recorded before the upload, whatever it returns.
+            // Recorded before the upload, cleared again if it fails.
             filelicencia = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Licencia de conducción" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Licencia de conducción" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                filelicencia = string.Empty;
+                btnlicenciac.Text = "Licencia de conducción";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
             //Cambiar imagen
@@ -486,7 +547,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filelicencia + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filelicencia + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btnlicenciac.Text = "Modificar Licencia";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             filelicencia = photo.FileName;
             //Cambiar imagen
             await btnlicenciac.FadeTo(0, 1000);
@@ -519,9 +585,15 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            // Recorded before the upload, whatever it returns.
+            // Recorded before the upload, cleared again if it fails.
             filetpropiedad = photo.FileName;
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Tarjeta de propiedad" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/Upload?Token=" + Token + "&Nombre=Tarjeta de propiedad" + "&Modificaciones=Registrada por usuario propio fecha: " + DateTime.Now))
+            {
+                filetpropiedad = string.Empty;
+                btntarjetap.Text = "Tarjeta de propiedad";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
 
 
             //Cambiar imagen
@@ -541,7 +613,12 @@ public partial class DigitalizaDocumentos : TabbedPage
             using var memoryStream = new MemoryStream();
             await stream.CopyToAsync(memoryStream);
             byte[] imageBytes = memoryStream.ToArray();
-            await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filetpropiedad + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now);
+            if (!await UploadImageAsync(imageBytes, photo.FileName, "https://cloud.archivos-app.example/ImageUpload/ActualizarImagen?Token=" + Token + "&filename=" + filetpropiedad + "&Modificaciones=Modificada por usuario propio fecha: " + DateTime.Now))
+            {
+                btntarjetap.Text = "Modificar Tarjeta Propiedad";
+                await DisplayAlert("Error", "No se pudo subir el documento, intenta nuevamente.", "OK");
+                return;
+            }
             filetpropiedad = photo.FileName;
             //Cambiar imagen
             await btntarjetap.FadeTo(0, 1000);
@@ -608,7 +685,11 @@ public partial class DigitalizaDocumentos : TabbedPage
                 else
                 {
                     // No plate is sent for a bicycle.
-                    await digi.InscripcionCompleta(Token, null);
+                    if (!await digi.InscripcionCompleta(Token, null))
+                    {
+                        await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                        return;
+                    }
                     //Mostrando aviso
                     await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                     // Runs after the user closes the alert, pushing the profile photo page on top
@@ -664,7 +745,11 @@ public partial class DigitalizaDocumentos : TabbedPage
                 else
                 {
                     // The plate goes exactly as typed, with no trimming or change of case.
-                    await digi.InscripcionCompleta(Token, txtplacadomi.Text);
+                    if (!await digi.InscripcionCompleta(Token, txtplacadomi.Text))
+                    {
+                        await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                        return;
+                    }
                     //Mostrando aviso
                     await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                     await Navigation.PushAsync(new Configuracion.ActualizaDatos.Foto_perfil());
@@ -674,7 +759,11 @@ public partial class DigitalizaDocumentos : TabbedPage
         else
         {//No aplica trasporte
             // This branch is reached only after the video and both ID sides are set.
-            await digi.InscripcionCompleta(Token, null);
+            if (!await digi.InscripcionCompleta(Token, null))
+            {
+                await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                return;
+            }
             //Mostrando aviso
             await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
             await Navigation.PushAsync(new Configuracion.ActualizaDatos.Foto_perfil());

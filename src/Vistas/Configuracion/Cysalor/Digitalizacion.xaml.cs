@@ -85,9 +85,14 @@ public partial class Digiprueba : TabbedPage
                 filenamevideo = photo.FileName;
                 // Llamar a la función para subir datos a la API
                 var descripcion = $"Video inicial corto Registrada por usuario propio fecha: {DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}";
-                // The result of UploadAsync is ignored. The button still switches to the completed
-                // state and filenamevideo stays set even when the upload returned false.
-                await UploadAsync(videoBytes, photo.FileName, uploadUrl,Token, $"Video incial corto subido desde app", descripcion);
+                // A failed upload clears filenamevideo again and restores the button's text.
+                if (!await UploadAsync(videoBytes, photo.FileName, uploadUrl,Token, $"Video incial corto subido desde app", descripcion))
+                {
+                    filenamevideo = string.Empty;
+                    btncapvideo.Text = "🎥 Video (Valida tu identidad)";
+                    await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                    return;
+                }
             }
             await btncapvideo.FadeTo(0, 1000);
             // Restaurar texto normal
@@ -110,8 +115,13 @@ public partial class Digiprueba : TabbedPage
                 await stream.CopyToAsync(memoryStream);
                 var videoBytes = memoryStream.ToArray();
                 var descripcion = $"Video inicial corto Modificado por el usuario usuario desde la app el {DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}";
-                await UploadAsync(videoBytes, photo.FileName, uploadUrl,Token, "Video incial corto subido desde app", descripcion);
-                // This branch records the file name only after the upload is awaited, while the
+                if (!await UploadAsync(videoBytes, photo.FileName, uploadUrl,Token, "Video incial corto subido desde app", descripcion))
+                {
+                    btncapvideo.Text = "Modificar Video (valida tu identidad)";
+                    await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                    return;
+                }
+                // This branch records the file name only after the upload succeeds, while the
                 // first branch records it before the upload.
                 filenamevideo = photo.FileName;
 

@@ -91,7 +91,13 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 string modificaciones = $"Video registrado por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Video validación inicial", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Video validación inicial", modificaciones))
+                {
+                    filenamevideo = String.Empty;
+                    btncapvideo.Text = "🎥 Video (Valida tu identidad)";
+                    await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                    return;
+                }
                 await btncapvideo.FadeTo(0, 1000);
                 btncapvideo.Text = "Modificar Video (valida tu identidad)";
                 btncapvideo.ImageSource = "https://cloud.evmetro.example/Cloud/Public/Evmetro/iconos/chulo.PNG";
@@ -110,7 +116,12 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Video validación inicial", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Video validación inicial", modificaciones))
+                {
+                    btncapvideo.Text = "Modificar Video (valida tu identidad)";
+                    await DisplayAlert("Error", "No se pudo subir el video, intenta nuevamente.", "OK");
+                    return;
+                }
                 filenamevideo = photo.FileName;
                 await btncapvideo.FadeTo(0, 1000);
                 btncapvideo.Text = "Modificar Video (valida tu identidad)";
@@ -147,7 +158,13 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "SOAT", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "SOAT", modificaciones))
+                {
+                    filesoat = String.Empty;
+                    btnsoat.Text = "🛡️ Seguro Obligatorio SOAT";
+                    await DisplayAlert("Error", "No se pudo subir el SOAT, intenta nuevamente.", "OK");
+                    return;
+                }
                 await btnsoat.FadeTo(0, 1000);
                 btnsoat.Text = "Modificar SOAT";
                 btnsoat.ImageSource = "https://cloud.evmetro.example/Cloud/Public/Evmetro/iconos/chulo.PNG";
@@ -165,7 +182,12 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 string modificaciones = $"Soat modificado por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "SOAT", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "SOAT", modificaciones))
+                {
+                    btnsoat.Text = "Modificar SOAT";
+                    await DisplayAlert("Error", "No se pudo subir el SOAT, intenta nuevamente.", "OK");
+                    return;
+                }
                 filesoat = photo.FileName;
                 await btnsoat.FadeTo(0, 1000);
                 btnsoat.Text = "Modificar SOAT";
@@ -194,7 +216,13 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 string modificaciones = $"Tecno Mecanica registrado por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tecno Mecanica", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tecno Mecanica", modificaciones))
+                {
+                    filetecno = String.Empty;
+                    btntecnom.Text = "🔧 Revisión Técnico-Mecánica";
+                    await DisplayAlert("Error", "No se pudo subir la revisión técnico-mecánica, intenta nuevamente.", "OK");
+                    return;
+                }
                 await btntecnom.FadeTo(0, 1000);
                 btntecnom.Text = "Modificar Revisión Tecno";
                 btntecnom.ImageSource = "https://cloud.evmetro.example/Cloud/Public/Evmetro/iconos/chulo.PNG";
@@ -213,7 +241,12 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tecno Mecanica", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tecno Mecanica", modificaciones))
+                {
+                    btntecnom.Text = "Modificar Revisión Tecno";
+                    await DisplayAlert("Error", "No se pudo subir la revisión técnico-mecánica, intenta nuevamente.", "OK");
+                    return;
+                }
                 filetecno = photo.FileName;
                 await btntecnom.FadeTo(0, 1000);
                 btntecnom.Text = "Modificar Revisión Tecno";
@@ -241,7 +274,13 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 string modificaciones = $"Licencia de conducción registrado por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Licencia de conducción", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Licencia de conducción", modificaciones))
+                {
+                    filelicencia = String.Empty;
+                    btnlicenciac.Text = "🪪 Licencia de conducción";
+                    await DisplayAlert("Error", "No se pudo subir la licencia de conducción, intenta nuevamente.", "OK");
+                    return;
+                }
                 await btnlicenciac.FadeTo(0, 1000);
                 btnlicenciac.Text = "Modificar Licencia";
                 btnlicenciac.ImageSource = "https://cloud.evmetro.example/Cloud/Public/Evmetro/iconos/chulo.PNG";
@@ -260,7 +299,12 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Licencia de conducción", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Licencia de conducción", modificaciones))
+                {
+                    btnlicenciac.Text = "Modificar Licencia";
+                    await DisplayAlert("Error", "No se pudo subir la licencia de conducción, intenta nuevamente.", "OK");
+                    return;
+                }
                 filelicencia = photo.FileName;
                 await btnlicenciac.FadeTo(0, 1000);
                 btnlicenciac.Text = "Modificar Licencia";
@@ -289,7 +333,13 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 string modificaciones = $"Tarjeta de propiedad registrada por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tarjeta de propiedad", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tarjeta de propiedad", modificaciones))
+                {
+                    filetpropiedad = String.Empty;
+                    btntarjetap.Text = "📄 Tarjeta de propiedad";
+                    await DisplayAlert("Error", "No se pudo subir la tarjeta de propiedad, intenta nuevamente.", "OK");
+                    return;
+                }
                 await btntarjetap.FadeTo(0, 1000);
                 btntarjetap.Text = "Modificar Tarjeta Propiedad";
                 btntarjetap.ImageSource = "https://cloud.evmetro.example/Cloud/Public/Evmetro/iconos/chulo.PNG";
@@ -308,7 +358,12 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
 
                 // Subir el archivo
-                await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tarjeta de propiedad", modificaciones);
+                if (!await UploadAsync(fileBytes, photo.FileName, uploadUrl, token, "Tarjeta de propiedad", modificaciones))
+                {
+                    btntarjetap.Text = "Modificar Tarjeta Propiedad";
+                    await DisplayAlert("Error", "No se pudo subir la tarjeta de propiedad, intenta nuevamente.", "OK");
+                    return;
+                }
                 filetpropiedad = photo.FileName;
                 await btntarjetap.FadeTo(0, 1000);
                 btntarjetap.Text = "Modificar Tarjeta Propiedad";
@@ -328,8 +383,8 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             Digitalizacion Digi = new Digitalizacion();
             await btncontinuar.FadeTo(0, 1000);
             await btncontinuar.FadeTo(1, 1000);
-            // Each file field stays empty until its capture handler runs, so an empty value here
-            // means that document was never captured on this page instance.
+            // Each file field stays empty until its capture handler uploads it, so an empty value
+            // here means that document was never uploaded on this page instance.
             if (filenamevideo == string.Empty)
             {
                 // Scaling to 20 times size and back draws attention to the missing video. The
@@ -359,6 +414,11 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                         // A bicycle enrolment is submitted with a null plate because the plate
                         // entry is hidden for this mode.
                         bool response = await Digi.InscripcionCompleta(token, null);
+                        if (!response)
+                        {
+                            await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                            return;
+                        }
                         await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                         // Replacing MainPage discards the navigation stack, so the applicant
                         // cannot return to this page after submitting.
@@ -405,6 +465,11 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                     // The plate is sent only on the motorised path, and only after every document
                     // check above has passed.
                     bool response = await Digi.InscripcionCompleta(token, txtplacadomi.Text);
+                    if (!response)
+                    {
+                        await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                        return;
+                    }
                     await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                     Application.Current.MainPage = new AppShell();
                 }
@@ -413,6 +478,11 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
                 // This branch skips every document check except the video, so walking applicants
                 // and unknown modes submit as soon as a video is recorded.
                 bool response =  await Digi.InscripcionCompleta(token, null);
+                if (!response)
+                {
+                    await DisplayAlert("Error", "No se pudo completar la inscripción, intenta nuevamente.", "OK");
+                    return;
+                }
                 await DisplayAlert("Inscripción completa", "Tu solicitud está siendo evaluada este proceso puede demorar", "Ok entiendo");
                 Application.Current.MainPage = new AppShell();
             }
@@ -433,7 +503,7 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
 
                 using var content = new MultipartFormDataContent();
                 var fileContent = new ByteArrayContent(videoBytes);
-                fileContent.Headers.ContentType = new MediaTypeHeaderValue("video/mp4");
+                fileContent.Headers.ContentType = new MediaTypeHeaderValue(Path.GetExtension(fileName).ToLower() is ".jpg" or ".jpeg" ? "image/jpeg" : "video/mp4");
                 // The part names "file", "Nombre" and "Modificaciones" are the form fields the
                 // upload endpoint reads. Renaming any of them changes what the server receives.
                 content.Add(fileContent, "file", fileName);
