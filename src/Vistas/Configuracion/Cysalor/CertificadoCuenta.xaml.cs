@@ -83,7 +83,7 @@ public partial class CertificadoCuenta : ContentPage
     private async void OnEnviarDocumentosClicked(object sender, EventArgs e)
     {
         // The button fades out and back in before validation, so the loading text appears even
-        // when a required file is missing.
+        // when a required file is missing; each early return puts the button's text back.
         await btnenviardocumentos.FadeTo(0, 500);
         btnenviardocumentos.Text = "Cargando...";
         await btnenviardocumentos.FadeTo(1, 500);
@@ -91,12 +91,14 @@ public partial class CertificadoCuenta : ContentPage
         if (string.IsNullOrWhiteSpace(rutaCertificado))
         {
             await DisplayAlert("Error", "Debes adjuntar el certificado bancario.", "OK");
+            btnenviardocumentos.Text = "Enviar documentos";
             return;
         }
 
         if (rbTercero.IsChecked && string.IsNullOrWhiteSpace(rutaAutorizacion))
         {
             await DisplayAlert("Error", "Debes adjuntar el documento de autorización firmado.", "OK");
+            btnenviardocumentos.Text = "Enviar documentos";
             return;
         }
 
@@ -109,19 +111,23 @@ public partial class CertificadoCuenta : ContentPage
         {
             byte[] archivoBytes = File.ReadAllBytes(rutaCertificado);
 
-            var modificaciones = $"Certificado bancario {(lblArchivoCertificado.Text == string.Empty ? "registrado" : "modificado")} por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
+            // The profile stores an empty date while no certificate has been registered.
+            string fechaCertificado = await SecureStorage.GetAsync("FechaActualizacionCCuentaB");
+            var modificaciones = $"Certificado bancario {(string.IsNullOrEmpty(fechaCertificado) ? "registrado" : "modificado")} por usuario fecha: {DateTime.Now:yyyy-MM-dd HH:mm:ss}";
 
             // The certificate is uploaded first. If it fails, the method returns before the
             // authorization is attempted and before the account record is updated.
             if (!await UploadAsync(archivoBytes, Path.GetFileName(rutaCertificado), UploadUrl, Token, "Certificado cuenta bancaria", modificaciones))
             {
                 await DisplayAlert("Error", "No se pudo subir el certificado bancario.", "OK");
+                btnenviardocumentos.Text = "Enviar documentos";
                 return;
             }
         }
         catch (Exception ex)
         {
             await DisplayAlert("Error", "No se pudo subir el certificado bancario: " + ex.Message, "OK");
+            btnenviardocumentos.Text = "Enviar documentos";
             return;
         }
 
@@ -137,12 +143,14 @@ public partial class CertificadoCuenta : ContentPage
                 if (!await UploadAsync(archivoAuthBytes, Path.GetFileName(rutaAutorizacion), UploadUrl, Token, "Autorización tercero", modificacionesAut))
                 {
                     await DisplayAlert("Error", "No se pudo subir el documento de autorización.", "OK");
+                    btnenviardocumentos.Text = "Enviar documentos";
                     return;
                 }
             }
             catch (Exception ex)
             {
                 await DisplayAlert("Error", "No se pudo subir el documento de autorización: " + ex.Message, "OK");
+                btnenviardocumentos.Text = "Enviar documentos";
                 return;
             }
         }

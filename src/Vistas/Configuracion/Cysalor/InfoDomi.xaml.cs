@@ -56,10 +56,10 @@ public partial class InfoDomi : ContentPage
                     string pais = placemark.CountryName;
                     string ciudad = placemark.Locality;
 
-                    // CountryName and Locality can be null for some placemarks, and both are
-                    // stored as returned.
-                    await SecureStorage.SetAsync("pais", pais);
-                    await SecureStorage.SetAsync("ciudad", ciudad);
+                    // CountryName and Locality can be null for some placemarks; SecureStorage
+                    // takes no null, so a missing one is stored empty.
+                    await SecureStorage.SetAsync("pais", pais ?? "");
+                    await SecureStorage.SetAsync("ciudad", ciudad ?? "");
 
                     lbciudad.Text = ciudad;
                     lbpais.Text = pais;
@@ -80,14 +80,13 @@ public partial class InfoDomi : ContentPage
     /// </summary>
     private async void btncontinuar_Clicked(object sender, EventArgs e)
     {
-        // Compares against "Pais" and "Ciudad", which are not the labels' initial "Cargando..."
-        // texts. So a page whose lookup never finished, or showed an error, still reaches the
-        // server call.
-        if (lbpais.Text=="Pais")
+        // A label still showing its initial "Cargando..." text, the error text or nothing means
+        // the lookup never finished, failed or found no name, so the server is not called.
+        if (string.IsNullOrEmpty(lbpais.Text) || lbpais.Text == "Cargando pais..." || lbpais.Text.StartsWith("Error al obtener"))
         {
             this.DisplayAlert("Error interno", "Error faltal cierra la app e intenta nuevamente", "Ok");  
         }
-        else if (lbciudad.Text == "Ciudad")
+        else if (string.IsNullOrEmpty(lbciudad.Text) || lbciudad.Text == "Cargando ciudad..." || lbciudad.Text.StartsWith("Error al obtener"))
         {
             this.DisplayAlert("Error interno", "Error faltal cierra la app e intenta nuevamente", "Ok");
         }else
