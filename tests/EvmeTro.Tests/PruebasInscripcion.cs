@@ -1,6 +1,7 @@
 using Android.Simulado;
 using EvmeTro.Vistas.Configuracion.ActualizaDatos;
 using EvmeTro.Vistas.Configuracion.Cysalor;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices.Sensors;
 
 namespace EvmeTro.Tests;
@@ -190,6 +191,40 @@ public class PruebasInscripcion : PruebaTelefono
         Assert.Equal(medio == "Motocicleta" ? "MNO345" : null, (string)usuario["Placa"]);
         var documentos = Servidor.Estado()["Documentos"].Count(d => (string)d["Iduser"] == (string)usuario["Id"]);
         Assert.Equal(faltan.Count(f => f.Item2 != null) + 1, documentos);
+    }
+
+    [Fact]
+    public void Video_que_el_servidor_rechaza_no_queda_adjunto()
+    {
+        ConFechas(3, "Caminando");
+        Dispositivo.EsperarPagina<PreDigitaliza>();
+        Dispositivo.Tocar("Continuar");
+        Dispositivo.EsperarPagina<DigitalizacionDomiConductor>();
+        // A recording that came out empty: the server refuses it.
+        var vacio = Archivo("vacio.mp4");
+        File.WriteAllBytes(vacio, Array.Empty<byte>());
+        Dispositivo.Camara.Enqueue(vacio);
+        Dispositivo.Tocar("btncapvideo");
+        Dispositivo.EsperarAlerta("No se pudo subir el video");
+        Dispositivo.Tocar("✅ Continuar");
+        Dispositivo.EsperarTexto("Falta video corto");
+
+        Capturar("btncapvideo", "video.mp4", "Modificar Video");
+        Dispositivo.Tocar("✅ Continuar");
+        Dispositivo.EsperarAlerta("Inscripción completa");
+        Assert.Single(Servidor.Estado()["Documentos"], d => (string)d["Original"] == "video.mp4");
+    }
+
+    [Fact]
+    public void InfoDomi_sin_permiso_de_ubicacion_no_continua()
+    {
+        AbrirAliado(Usuario, "Usuario2024");
+        Dispositivo.Permisos = PermissionStatus.Denied;
+        Dispositivo.Tocar("Conductor - Domiciliario");
+        Dispositivo.EsperarAlerta("Se necesita acceso a la ubicación");
+        Dispositivo.Tocar("Continuar");
+        Dispositivo.EsperarAlerta("Error faltal cierra la app");
+        Assert.IsType<InfoDomi>(Dispositivo.Pagina);
     }
 
     [Fact]
