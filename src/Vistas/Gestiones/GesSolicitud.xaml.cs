@@ -58,7 +58,16 @@ public partial class GesSolicitud : ContentPage
 
     private async void btnentregar_Clicked(object sender, EventArgs e)
     {
-        var photo = await MediaPicker.Default.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.Default.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
         // Without the photo of the proof nothing is sent.
         if (photo == null)
         {

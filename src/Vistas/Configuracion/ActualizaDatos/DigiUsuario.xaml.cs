@@ -57,7 +57,16 @@ public partial class DigiUsuario : TabbedPage
         // The fade out and in adds 2 s before the camera opens.
         await btncedulafrontal.FadeTo(0, 1000);
         await btncedulafrontal.FadeTo(1, 1000);
-        var photo = await MediaPicker.Default.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.Default.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         // A cancelled capture returns null and neither branch runs, so the button keeps its
         // previous text and state.
@@ -112,7 +121,16 @@ public partial class DigiUsuario : TabbedPage
         string Token = await SecureStorage.GetAsync("TokenUser");
         await btncedulatrasera.FadeTo(0, 1000);
         await btncedulatrasera.FadeTo(1, 1000);
-        var photo = await MediaPicker.Default.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.Default.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && CedulaTrasera == string.Empty)
         {
@@ -171,7 +189,7 @@ public partial class DigiUsuario : TabbedPage
 
             using var content = new MultipartFormDataContent();
             var byteArrayContent = new ByteArrayContent(videoBytes);
-            byteArrayContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("video/mp4");
+            byteArrayContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("image/jpeg");
             content.Add(byteArrayContent, "file", fileName);
             content.Add(new StringContent(nombre), "Nombre");
             // A null value is sent as an empty field rather than omitted.

@@ -70,7 +70,16 @@ public partial class Foto_perfil : ContentPage
 
         await btnfotoperfil.FadeTo(0, 1000); await btnfotoperfil.FadeTo(1, 1000);
 
-        var photo = await MediaPicker.Default.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.Default.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
         // A null photo means the capture was cancelled, so neither branch runs and the previous
         // state stays.
         if (photo != null & filename == string.Empty)
@@ -190,7 +199,7 @@ public partial class Foto_perfil : ContentPage
             using var content = new MultipartFormDataContent();
 
             var fileContent = new ByteArrayContent(videoBytes);
-            fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("video/mp4");
+            fileContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("image/jpeg");
 
             content.Add(fileContent, "file", fileName);
             content.Add(new StringContent(nombre), "Nombre");

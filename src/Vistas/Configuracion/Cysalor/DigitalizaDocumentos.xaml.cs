@@ -88,7 +88,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         // The alert is awaited, so the camera opens only after the user dismisses it.
         await DisplayAlert("Atención", "Recuerda es un video corto de 5 segundos por mucho, mueve el rostro y parpadea para que la IA detecte tu rostro", "Entiendo");
         //Tomar el video
-        var photo = await MediaPicker.CaptureVideoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CaptureVideoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         // A cancelled capture returns null and neither branch runs, so the previous capture and
         // its name stay as they were.
@@ -169,7 +178,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btncedulafrontal.FadeTo(0, 1000);
         await btncedulafrontal.FadeTo(1, 1000);
         //Tomar foto
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && CedulaFrontal == string.Empty)
         {
@@ -242,7 +260,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btncedulatrasera.FadeTo(1, 1000);
 
         //Tomar foto cedula
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && CedulaTrasera == string.Empty)
         {
@@ -374,7 +401,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btnsoat.FadeTo(0, 1000);
         await btnsoat.FadeTo(1, 1000);
         //Tomar foto
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && filesoat == string.Empty)
         {
@@ -441,7 +477,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btntecnom.FadeTo(0, 1000);
         await btntecnom.FadeTo(1, 1000);
         //Tomar foto
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && filetecno == string.Empty)
         {
@@ -507,7 +552,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btnlicenciac.FadeTo(0, 1000);
         await btnlicenciac.FadeTo(1, 1000);
         //Tomar foto
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && filelicencia == string.Empty)
         {
@@ -573,7 +627,16 @@ public partial class DigitalizaDocumentos : TabbedPage
         await btntarjetap.FadeTo(0, 1000);
         await btntarjetap.FadeTo(1, 1000);
         //Tomar foto
-        var photo = await MediaPicker.CapturePhotoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CapturePhotoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
 
         if (photo != null && filetpropiedad == string.Empty)
         {

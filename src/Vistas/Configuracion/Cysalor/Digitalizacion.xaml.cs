@@ -66,7 +66,16 @@ public partial class Digiprueba : TabbedPage
         await btncapvideo.FadeTo(0, 1000);
         await btncapvideo.FadeTo(1, 1000);
         await DisplayAlert("Atención", "Recuerda es un video corto de 5 segundos por mucho, mueve el rostro y parpadea para que la IA detecte tu rostro", "Entiendo");
-        var photo = await MediaPicker.CaptureVideoAsync();
+        FileResult photo;
+        try
+        {
+            photo = await MediaPicker.CaptureVideoAsync();
+        }
+        catch (Exception)
+        {
+            await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+            return;
+        }
         // filenamevideo stays empty until the first capture completes, so it decides between the
         // first-upload and replace paths. A cancelled capture returns null, skips both branches
         // and leaves the button unchanged.

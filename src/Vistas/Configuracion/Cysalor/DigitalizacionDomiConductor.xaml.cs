@@ -72,7 +72,16 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             await btncapvideo.FadeTo(1, 1000);
             await DisplayAlert("Atención", "Recuerda es un video corto de 5 segundos por mucho, mueve el rostro y parpadea para que la IA detecte tu rostro", "Entiendo");
             // Only a video capture is accepted here. The other documents use CapturePhotoAsync.
-            var photo = await MediaPicker.Default.CaptureVideoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CaptureVideoAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+                return;
+            }
             if (photo != null && filenamevideo == String.Empty)
             {
                 await btncapvideo.FadeTo(0, 1000);
@@ -141,7 +150,16 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             string uploadUrl = "https://api.evmetro.example/api/Upload/UploadFile";
             await btnsoat.FadeTo(0, 1000);
             await btnsoat.FadeTo(1, 1000);
-            var photo = await MediaPicker.Default.CapturePhotoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CapturePhotoAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+                return;
+            }
 
             if (photo != null && filesoat == String.Empty)
             {
@@ -201,7 +219,16 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             string uploadUrl = "https://api.evmetro.example/api/Upload/UploadFile";
             await btntecnom.FadeTo(0, 1000);
             await btntecnom.FadeTo(1, 1000);
-            var photo = await MediaPicker.Default.CapturePhotoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CapturePhotoAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+                return;
+            }
 
             if (photo != null && filetecno == String.Empty)
             {
@@ -259,7 +286,16 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             string uploadUrl = "https://api.evmetro.example/api/Upload/UploadFile";
             await btnlicenciac.FadeTo(0, 1000);
             await btnlicenciac.FadeTo(1, 1000);
-            var photo = await MediaPicker.Default.CapturePhotoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CapturePhotoAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+                return;
+            }
 
             if (photo != null && filelicencia == String.Empty)
             {
@@ -318,7 +354,16 @@ namespace EvmeTro.Vistas.Configuracion.Cysalor
             string uploadUrl = "https://api.evmetro.example/api/Upload/UploadFile";
             await btntarjetap.FadeTo(0, 1000);
             await btntarjetap.FadeTo(1, 1000);
-            var photo = await MediaPicker.Default.CapturePhotoAsync();
+            FileResult photo;
+            try
+            {
+                photo = await MediaPicker.Default.CapturePhotoAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Error", "No se pudo abrir la cámara", "OK");
+                return;
+            }
 
             if (photo != null && filetpropiedad == String.Empty)
             {
