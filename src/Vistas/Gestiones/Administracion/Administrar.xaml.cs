@@ -16,11 +16,12 @@ public partial class Administrar : ContentPage
 		if (string.IsNullOrEmpty(token))
 		{
 			await DisplayAlert("Error", "No se encontró el token del usuario", "OK");
+			await btnlicenciaelralix.RotateYTo(0, 1000);
 		}
 		else
 		{
-			// The button stays turned at 180 degrees until the subscription load returns. On a
-			// missing token it is never turned back, so the error path leaves it flipped.
+			// The button stays turned at 180 degrees until the subscription load returns; on a
+			// missing token it is turned back after the error.
 			sus = await licencia.CargarSuscripcionTalterix(token);
 			await btnlicenciaelralix.RotateYTo(0, 1000);
 			// The chosen company is stored before navigating so the subscription page can read
@@ -37,6 +38,7 @@ public partial class Administrar : ContentPage
 		if (string.IsNullOrEmpty(token))
 		{
 			await DisplayAlert("Error", "No se encontró el token del usuario", "OK");
+			await btnlicenciajham.RotateYTo(0, 1000);
 		}
 		else
 		{
