@@ -162,7 +162,7 @@ public class PruebasInscripcion : PruebaTelefono
         Dispositivo.Tocar("Continuar");
         Dispositivo.EsperarPagina<DigitalizacionDomiConductor>();
         Dispositivo.EsperarTexto("📄 Tarjeta de propiedad");
-        Assert.Equal(medio == "Motocicleta", Dispositivo.Texto().Contains("Licencia de conducción"));
+        Dispositivo.Esperar(() => Dispositivo.Texto().Contains("Licencia de conducción") == (medio == "Motocicleta"), "los documentos del medio");
         Capturar("btncapvideo", "video.mp4", "Modificar Video");
 
         var tarjeta = ("(Tarjeta de propiedad)", "btntarjetap", "Modificar Tarjeta Propiedad");
@@ -185,6 +185,7 @@ public class PruebasInscripcion : PruebaTelefono
         }
         Dispositivo.Tocar("✅ Continuar");
         Dispositivo.EsperarAlerta("Inscripción completa");
+        Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
 
         var usuario = Servidor.Usuario(Usuario);
         Assert.Equal("Verificando", (string)usuario["Estado_Disponibilidad"]);
@@ -212,6 +213,7 @@ public class PruebasInscripcion : PruebaTelefono
         Capturar("btncapvideo", "video.mp4", "Modificar Video");
         Dispositivo.Tocar("✅ Continuar");
         Dispositivo.EsperarAlerta("Inscripción completa");
+        Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
         Assert.Single(Servidor.Estado()["Documentos"], d => (string)d["Original"] == "video.mp4");
     }
 
