@@ -302,6 +302,7 @@ public class PruebasPerfil : PruebaTelefono
         }
         AbrirActualizar(Usuario, "Usuario2024", "Actualizar foto perfil");
         Dispositivo.EsperarPagina<Foto_perfil>();
+        Dispositivo.EsperarTexto("Actualizar");
 
         Aviso("Actualizar", "Falta Foto Perfil");
         Capturar("Adjunta foto de perfil", "Modificar Foto perfil");
