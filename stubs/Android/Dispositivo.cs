@@ -49,8 +49,8 @@ namespace Android.Simulado
         public static List<Exception> Fallos { get; } = new List<Exception>();
         public static Lugar Posicion { get; set; }
         public static PermissionStatus Permisos { get; set; } = PermissionStatus.Granted;
-        /// <summary>How long the app's requests wait for an answer (HttpClient's own when null): a slow network.</summary>
-        public static TimeSpan? Espera { get; set; }
+        /// <summary>A network so slow that every request of the app times out.</summary>
+        public static bool RedLenta { get; set; }
         public static List<string> Toasts => Toast.Mostrados;
         public static Activity Actividad { get; internal set; }
 
@@ -73,7 +73,7 @@ namespace Android.Simulado
             lock (PendingIntent.Registrados) PendingIntent.Registrados.Clear();
             Posicion = null;
             Permisos = PermissionStatus.Granted;
-            Espera = null;
+            RedLenta = false;
             CultureInfo.DefaultThreadCurrentCulture = null;
             Actividad = null;
         }

@@ -1,7 +1,8 @@
 // Stand-in for the phone's device services that MAUI's Essentials leave unimplemented on a plain
 // .NET build: secure storage, camera, file picker, launcher, dialer, location, geocoding, app
-// package files, permissions and how long the network lets a request wait. Each answers from the
+// package files, permissions and a network so slow that requests time out. Each answers from the
 // device's state in Dispositivo.
+using System.Diagnostics;
 using System.Reflection;
 using HarmonyLib;
 using Microsoft.Maui.ApplicationModel;
@@ -37,10 +38,7 @@ namespace Android.Simulado
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(InvocarEnHiloPrincipal), BindingFlags.NonPublic | BindingFlags.Static)));
             harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.NonPublic | BindingFlags.Instance),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AbrirArchivo), BindingFlags.NonPublic | BindingFlags.Static)));
-            foreach (var constructor in typeof(HttpClient).GetConstructors())
-            {
-                harmony.Patch(constructor, postfix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(Red), BindingFlags.NonPublic | BindingFlags.Static)));
-            }
+            DiagnosticListener.AllListeners.Subscribe(new Red());
             harmony.Patch(typeof(MauiAppBuilder).GetMethod(nameof(MauiAppBuilder.Build)),
                 prefix: new HarmonyMethod(typeof(Servicios).GetMethod(nameof(AntesDeConstruir), BindingFlags.NonPublic | BindingFlags.Static)));
         }
@@ -73,16 +71,32 @@ namespace Android.Simulado
             return false;
         }
 
-        /// <summary>The phone's network: with Dispositivo.Espera set, a request that gets no answer by then times out.</summary>
-        static void Red(HttpClient __instance)
+        static void AntesDeConstruir(MauiAppBuilder __instance) => Plataforma.RegistrarServicios(__instance.Services);
+    }
+
+    /// <summary>
+    /// The phone's network: with Dispositivo.RedLenta, each request of HttpClient stops where it
+    /// starts with the exception that HttpClient throws when its timeout passes.
+    /// </summary>
+    class Red : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        public void OnNext(DiagnosticListener listener)
         {
-            if (Dispositivo.Espera is TimeSpan espera)
+            if (listener.Name == "HttpHandlerDiagnosticListener")
             {
-                __instance.Timeout = espera;
+                listener.Subscribe(this, (nombre, a, b) => Dispositivo.RedLenta);
             }
         }
 
-        static void AntesDeConstruir(MauiAppBuilder __instance) => Plataforma.RegistrarServicios(__instance.Services);
+        public void OnNext(KeyValuePair<string, object> evento) => throw new TaskCanceledException("Sin respuesta de la red", new TimeoutException());
+
+        public void OnCompleted()
+        {
+        }
+
+        public void OnError(Exception error)
+        {
+        }
     }
 
     class Almacen : ISecureStorage

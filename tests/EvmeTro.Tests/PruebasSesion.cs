@@ -54,11 +54,11 @@ public class PruebasSesion : PruebaTelefono
         Assert.False(Dispositivo.Almacen.ContainsKey("TokenUser") && Dispositivo.Almacen["TokenUser"] != "");
 
         // A slow network: the request times out and the page says so.
-        Dispositivo.Espera = TimeSpan.FromMilliseconds(1);
+        Dispositivo.RedLenta = true;
         Dispositivo.Escribir("Contraseña", "Usuario2024");
         Dispositivo.Tocar("Iniciar sesion");
         Dispositivo.EsperarTexto("Error de conexión con el servidor");
-        Dispositivo.Espera = null;
+        Dispositivo.RedLenta = false;
 
         Dispositivo.Tocar("Iniciar sesion");
         Dispositivo.EsperarPagina<Vistas.Inicial.Index>();
