@@ -63,10 +63,11 @@ app.Use(async (ctx, siguiente) =>
 // ---- Helpers ----
 
 // The signed-in user: Bearer header, else the Token query parameter (sent unescaped by the app).
-Usuario? Quien(HttpRequest r, string? token = null)
+Usuario? Quien(HttpRequest r)
 {
+    string? token = null;
     string auth = r.Headers.Authorization.ToString();
-    if (string.IsNullOrWhiteSpace(token) && auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+    if (auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
     {
         token = auth[7..];
     }
